@@ -1,0 +1,725 @@
+using libmpv.Extensions;
+using belreren.Classes;
+using belreren.Config;
+using belreren.Themes;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media.Animation;
+using System.Windows.Threading;
+
+namespace App.Player {
+	
+	/// <summary>
+	/// Interaction logic for MainWindow2.xaml
+	/// </summary>
+	public sealed partial class MainWindow2 : Window
+	{
+
+		public enum WindowMode
+		{
+			MiniPlayer = 0,
+			FullScreen = 1,
+			Normal = 2
+		}
+
+		private string versionText;
+
+		private WindowSnapshot savedWindow;
+
+		private bool searchOpen;
+
+		private TextChangedEventHandler searchTextChanged;
+
+		private WindowMode windowMode = WindowMode.Normal;
+
+		public MainWindow2(string[] args)
+		{
+			InitializeComponent();
+			SettingsManager = new SettingsMng();
+			SettingsManager.LoadConfig();
+			base.Height = SettingsManager.Instance.Height;
+			base.Width = SettingsManager.Instance.Width;
+			bool isMaximized = SettingsManager.Instance.IsMaximized;
+			if (isMaximized)
+			{
+				base.WindowState = WindowState.Maximized;
+			}
+			// A theme name starting with 'D' applies no theme here. Any other name is looked up,
+			// and an unknown name leaves the current theme as it is.
+			bool flag = SettingsManager.Instance.Theme.FirstOrDefault() != 'D';
+			if (flag)
+			{
+				Theme theme = Theme.FromName(SettingsManager.Instance.Theme);
+				bool flag2 = theme != null;
+				if (flag2)
+				{
+					StyleManager.SetAppTheme(theme);
+				}
+			}
+			Version version = Assembly.GetExecutingAssembly().GetName().Version;
+			SetVersionText(string.Format(StringResolver.Lookup(-465979189), version.Major, version.Minor, version.Build, version.Revision));
+			// The window title is a format string, with "{0}" in the XAML, that receives the
+			// version text.
+			base.Title = string.Format(base.Title, GetVersionText());
+			Rect workArea = SystemParameters.WorkArea;
+			// Centers the window in the work area. For example, a 1040 x 720 window in a 1920 x
+			// 1040 work area at 0,0 gets Left 440 and Top 160.
+			base.Left = (workArea.Width - base.Width) / 2.0 + workArea.Left;
+			base.Top = (workArea.Height - base.Height) / 2.0 + workArea.Top;
+			base.Loaded += delegate
+			{
+				// The connection check runs off the UI thread. Each branch goes back through
+				// UiDispatcher before it touches the window.
+				Task.Run(async delegate
+				{
+					bool connected = await CheckConnectionAsync();
+					if (!connected)
+					{
+						UiDispatcher.pd(delegate
+						{
+							Visibility = Visibility.Collapsed;
+							StatusWindow window = new StatusWindow(false);
+							window.Show();
+						});
+					}
+					else
+					{
+						await UiDispatcher.pb<Task>(async delegate
+						{
+							if (SettingsManager.Instance.AutoUpdate)
+							{
+								UpdateChecker.LaunchUpdateIfPending();
+								await UpdateChecker.CheckForUpdatesAsync();
+							}
+							// This only runs after any pending update launch and update check have
+							// finished, when auto update is on.
+							ShowOverlayElement(new MainPage(true));
+						}, DispatcherPriority.Send);
+					}
+				});
+			};
+		}
+
+		public static SettingsMng SettingsManager = null;
+
+		private string GetVersionText()
+		{
+			return versionText;
+		}
+
+		private void SetVersionText(string value)
+		{
+			versionText = value;
+		}
+
+		private void MainWindow_OnClosing(object sender, CancelEventArgs e)
+		{
+			SettingsManager.Instance.IsMaximized = (base.WindowState == WindowState.Maximized);
+			SettingsManager.Instance.Width = base.Width;
+			SettingsManager.Instance.Height = base.Height;
+			SettingsManager.SaveConfig();
+			// This blocks the UI thread for 200 ms after saving, before closing continues.
+			Thread.Sleep(200);
+		}
+
+		private void ChangePageAnimation(string storyBoard, FrameworkElement frm)
+		{
+			Storyboard storyboard = FindResource(storyBoard) as Storyboard;
+			if (storyboard != null)
+			{
+				storyboard.Begin(frm);
+			}
+		}
+
+		private void TheImage_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+		{
+			TogglePanelsHue();
+		}
+
+		private void Back_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+		{
+			CloseMenuOverlay.Visibility = Visibility.Visible;
+			ChangePageAnimation(StringResolver.Lookup(-465979171), SidePanel);
+			ChangePageAnimation(StringResolver.Lookup(-465979047), CloseMenuOverlay);
+		}
+
+		public static Task<bool> CheckConnectionAsync()
+		{
+			return Task.Run(() => network.IsInternetAvailable());
+		}
+
+		private void TogglePanelsHue()
+		{
+			ChangePageAnimation(StringResolver.Lookup(-465979230), SidePanel);
+			ChangePageAnimation(StringResolver.Lookup(-465979080), CloseMenuOverlay);
+			CloseMenuOverlay.Visibility = Visibility.Hidden;
+		}
+
+		private void SearchPlaceholder_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+		{
+			ChangePageAnimation(StringResolver.Lookup(-465979209), SearchBorder);
+			ChangePageAnimation(StringResolver.Lookup(-465979047), SearchBorder);
+			ChangePageAnimation(StringResolver.Lookup(-465979258), SearchPlaceholder);
+			SearchTextBox.Focus();
+		}
+
+		private async void ExpandBack(object sender, RoutedEventArgs e)
+		{
+			ChangePageAnimation(StringResolver.Lookup(-465979095), SearchBorder);
+			ChangePageAnimation(StringResolver.Lookup(-465979080), SearchBorder);
+			ChangePageAnimation(StringResolver.Lookup(-465979122), SearchPlaceholder);
+			await Task.Run(delegate
+			{
+				sendData();
+			});
+		}
+
+		private void Grid_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+		{
+			if (searchOpen)
+			{
+				ChangePageAnimation(StringResolver.Lookup(-465979287), SearchPanel);
+				Storyboard storyboard = (Storyboard)FindResource(StringResolver.Lookup(-465979080));
+				// A clone is started so that the Completed handler attaches to a fresh storyboard
+				// and not to the shared resource. Otherwise each click would add another handler.
+				Storyboard storyboard2 = storyboard.Clone();
+				storyboard2.Completed += StoryBoardOnCompleted;
+				storyboard2.Begin(SearchResultsPanel);
+				searchOpen = false;
+			}
+			else
+			{
+				double width;
+				// The search panel's right margin makes room for a single suggestion element: its
+				// actual width plus 40. For example, a 200 px suggestion gives 240. With no
+				// suggestion, or more than one, the margin is 40.
+				double right = (SuggestionHost.Children.Count == 1 && double.TryParse(SuggestionHost.Children[0].GetValue(FrameworkElement.ActualWidthProperty).ToString(), out width)) ? width + 40.0 : 40.0;
+				ThicknessAnimation animation = new ThicknessAnimation(new Thickness(0.0, 0.0, right, 0.0), new TimeSpan(0, 0, 0, 0, 250));
+				SearchPanel.BeginAnimation(FrameworkElement.MarginProperty, animation);
+				SearchResultsPanel.Visibility = Visibility.Visible;
+				ChangePageAnimation(StringResolver.Lookup(-465979278), SearchResultsPanel);
+				searchOpen = true;
+			}
+		}
+
+		/// <summary>
+		/// Returns the mode that applies after the switch. If the main window is not a MainWindow2,
+		/// it returns Normal.
+		/// </summary>
+		public static WindowMode ApplyWindowMode(WindowMode mode)
+		{
+			MainWindow2 mainWindow = Application.Current?.MainWindow as MainWindow2;
+			mainWindow?.SwitchWindowMode(mode);
+			return mainWindow != null ? mainWindow.windowMode : WindowMode.Normal;
+		}
+
+		/// <summary>
+		/// Pressing the current mode again returns to Normal, so each mode works as a toggle.
+		/// </summary>
+		public void SwitchWindowMode(WindowMode mode)
+		{
+			if (windowMode == mode)
+			{
+				mode = WindowMode.Normal;
+			}
+			if (windowMode == WindowMode.Normal && mode == WindowMode.Normal)
+			{
+				return;
+			}
+			// Going between FullScreen and MiniPlayer always passes through Normal first. That way
+			// savedWindow holds the normal geometry rather than the other mode's, and the position
+			// is restored before the new snapshot is taken.
+			if ((windowMode == WindowMode.FullScreen && mode == WindowMode.MiniPlayer) || (windowMode == WindowMode.MiniPlayer && mode == WindowMode.FullScreen))
+			{
+				SwitchWindowMode(WindowMode.Normal);
+			}
+			// Only the mini player moves the window, so its saved position is put back whenever
+			// the window leaves it.
+			if (windowMode == WindowMode.MiniPlayer)
+			{
+				base.Top = savedWindow.Top;
+				base.Left = savedWindow.Left;
+			}
+			switch (mode)
+			{
+			case WindowMode.FullScreen:
+			{
+				WindowSnapshot snapshot = new WindowSnapshot();
+				snapshot.SetWidth(base.Width);
+				snapshot.SetHeight(base.Height);
+				snapshot.SetWindowState(base.WindowState);
+				savedWindow = snapshot;
+				// The window is hidden while its style, resize mode and state change, then shown
+				// again once it is borderless and maximized.
+				base.Visibility = Visibility.Collapsed;
+				base.Topmost = true;
+				base.WindowStyle = WindowStyle.None;
+				base.ResizeMode = ResizeMode.NoResize;
+				base.WindowState = WindowState.Maximized;
+				base.Visibility = Visibility.Visible;
+				break;
+			}
+			case WindowMode.MiniPlayer:
+			{
+				WindowSnapshot snapshot = new WindowSnapshot();
+				snapshot.SetWidth(base.Width);
+				snapshot.SetHeight(base.Height);
+				snapshot.SetWindowState(base.WindowState);
+				snapshot.Left = base.Left;
+				snapshot.Top = base.Top;
+				savedWindow = snapshot;
+				base.WindowStyle = WindowStyle.None;
+				base.WindowState = WindowState.Normal;
+				base.MinWidth = 320.0;
+				base.Width = 640.0;
+				base.MinHeight = 180.0;
+				base.Height = 360.0;
+				// This leaves a 20 px gap to the right screen edge for the 640 px window. For
+				// example, on a 1920 px wide primary screen, Left = 1260.
+				base.Left = SystemParameters.PrimaryScreenWidth - 660.0;
+				base.Top = 20.0;
+				base.ResizeMode = ResizeMode.NoResize;
+				base.Topmost = true;
+				break;
+			}
+			// This case is only reached while the window is not in Normal mode, so savedWindow was
+			// set by the FullScreen or MiniPlayer case. It is cleared afterwards.
+			case WindowMode.Normal:
+				base.WindowState = savedWindow.GetWindowState();
+				base.Topmost = false;
+				base.MinHeight = 180.0;
+				base.MinWidth = 320.0;
+				base.Height = savedWindow.GetHeight();
+				base.Width = savedWindow.GetWidth();
+				base.ResizeMode = ResizeMode.CanResize;
+				base.WindowStyle = WindowStyle.SingleBorderWindow;
+				savedWindow = null;
+				break;
+			}
+			windowMode = mode;
+		}
+
+		public static string GetSearchText()
+		{
+			// A direct cast is used here, unlike the other helpers. A main window of another type
+			// throws instead of returning null.
+			Window window = Application.Current.MainWindow;
+			return ((MainWindow2)window)?.SearchTextBox.Text;
+		}
+
+		public static void NavigateToPage(Page page)
+		{
+			Window window = Application.Current.MainWindow;
+			((MainWindow2)window)?.PushPage(page);
+		}
+
+		public static void PopPage()
+		{
+			Window window = Application.Current.MainWindow;
+			((MainWindow2)window)?.RemoveTopPage();
+		}
+
+		public static void ClearPages()
+		{
+			Window window = Application.Current.MainWindow;
+			((MainWindow2)window)?.RemoveAllPages();
+		}
+
+		public static void ShowOverlayElement(FrameworkElement element)
+		{
+			Window window = Application.Current.MainWindow;
+			((MainWindow2)window)?.ShowElement(element);
+			// Showing any overlay page resets the header and search bar to an empty SearchResult.
+			ShowSearchResult(new SearchResult());
+		}
+
+		public static void HideDimOverlay()
+		{
+			MainWindow2 mainWindow = Application.Current.MainWindow as MainWindow2;
+			if (mainWindow != null)
+			{
+				mainWindow.BlurOverlay.Visibility = Visibility.Collapsed;
+			}
+		}
+
+		public static void ShowDimOverlay()
+		{
+			MainWindow2 mainWindow = Application.Current.MainWindow as MainWindow2;
+			if (mainWindow != null)
+			{
+				mainWindow.BlurOverlay.Visibility = Visibility.Visible;
+			}
+		}
+
+		public static void ShowSearchResult(SearchResult result)
+		{
+			MainWindow2 mainWindow = Application.Current.MainWindow as MainWindow2;
+			mainWindow?.ApplySearchResult(result);
+		}
+
+		private void ApplySearchResult(SearchResult result)
+		{
+			ChangePageAnimation(StringResolver.Lookup(-465979287), SearchPanel);
+			Storyboard storyboard = (Storyboard)FindResource(StringResolver.Lookup(-465979080));
+			Storyboard storyboard2 = storyboard.Clone();
+			storyboard2.Completed += StoryBoardExpandOnCompleted;
+			storyboard2.Begin(SearchResultsPanel);
+			searchOpen = false;
+			HeaderText.Text = result.oz();
+			// The previous result's handler is removed before a new one is added, so handlers from
+			// earlier results never stack on the text box.
+			if (searchTextChanged != null)
+			{
+				SearchTextBox.TextChanged -= searchTextChanged;
+			}
+			if (result.dly() != null)
+			{
+				SearchPlaceholder.Visibility = Visibility.Visible;
+				searchTextChanged = result.dly();
+				SearchTextBox.TextChanged += result.dly();
+			}
+			else
+			{
+				SearchPlaceholder.Visibility = Visibility.Collapsed;
+			}
+			if (result.dlz() != null)
+			{
+				// The suggestion host holds at most one child. Its width follows that child so the
+				// search margin calculation above can read it.
+				SuggestionHost.Children.RemoveRange(0, SuggestionHost.Children.Count);
+				SuggestionHost.Width = ((FrameworkElement)result.dlz()).Width;
+				SuggestionHost.Children.Add(result.dlz());
+			}
+			else
+			{
+				SuggestionHost.Children.RemoveRange(0, SuggestionHost.Children.Count);
+			}
+		}
+
+		private void ShowElement(FrameworkElement element)
+		{
+			Storyboard storyboard = (Storyboard)FindResource(StringResolver.Lookup(-465979080));
+			Storyboard storyboard2 = storyboard.Clone();
+			// The content is swapped only once the fade-out has finished, then the new element
+			// fades in.
+			storyboard2.Completed += delegate
+			{
+				ContentFrame.Content = element;
+				ChangePageAnimation(StringResolver.Lookup(-465979047), ContentFrame);
+			};
+			storyboard2.Begin(ContentFrame);
+		}
+
+		private void PushPage(Page page)
+		{
+			Frame frame = new Frame();
+			Grid.SetRowSpan(frame, 2);
+			// The frame starts fully transparent, so it does not flash before the fade-in begins.
+			frame.Opacity = 0.0;
+			frame.Content = page;
+			Storyboard fadeIn = FindResource(StringResolver.Lookup(-465979047)) as Storyboard;
+			Storyboard storyboard = (Storyboard)FindResource(StringResolver.Lookup(-465979301));
+			storyboard?.Begin();
+			PageStack.Children.Add(frame);
+			fadeIn?.Begin(frame);
+		}
+
+		private void RemoveAllPages()
+		{
+			for (int i = 0; i < PageStack.Children.Count; i++)
+			{
+				RemoveTopPage();
+			}
+			// Clear removes every child at once, whether or not the fade-outs have finished.
+			PageStack.Children.Clear();
+		}
+
+		private void RemoveTopPage()
+		{
+			FrameworkElement element = PageStack.Children[PageStack.Children.Count - 1] as FrameworkElement;
+			Storyboard storyboard = FindResource(StringResolver.Lookup(-465979080)) as Storyboard;
+			if (element != null && storyboard != null)
+			{
+				Storyboard storyboard2 = storyboard.Clone();
+				Storyboard storyboard3 = (Storyboard)FindResource(StringResolver.Lookup(-465979346));
+				storyboard3.Begin();
+				// The page stays in PageStack until its fade-out completes, so Children.Count does
+				// not drop right after this call.
+				storyboard2.Completed += delegate
+				{
+					RemovePage(element);
+				};
+				storyboard2.Begin(element);
+			}
+		}
+
+		private void RemovePage(UIElement element)
+		{
+			PageStack.Children.Remove(element);
+		}
+
+		private async void ThemeEditor_OnMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+		{
+			string themeSelected;
+			Theme theme;
+			// Clicking cycles the theme by the first letter of the current name: D, then O, then
+			// L, then the default, then D again. An empty name takes the default branch.
+			switch (SettingsManager.Instance.Theme.FirstOrDefault())
+			{
+			case 'D':
+				themeSelected = StringResolver.Lookup(-465979120);
+				theme = ThemeProvider.GetSecondTheme();
+				break;
+			case 'O':
+				themeSelected = StringResolver.Lookup(-465979165);
+				theme = ThemeProvider.GetThirdTheme();
+				break;
+			case 'L':
+				themeSelected = StringResolver.Lookup(-465979137);
+				theme = ThemeProvider.GetFourthTheme();
+				break;
+			default:
+				themeSelected = StringResolver.Lookup(-465992331);
+				theme = ThemeProvider.GetFirstTheme();
+				break;
+			}
+			// While the settings page is shown, only its selection changes, and applying is left
+			// to that page.
+			bool flag = ContentFrame.Content is SettingsPage;
+			if (flag)
+			{
+				((SettingsPage)ContentFrame.Content).ThemeSelectedItem = themeSelected;
+			}
+			else
+			{
+				SettingsManager.Instance.Theme = themeSelected;
+				ThemePreviewPage applyingThemeControl = new ThemePreviewPage
+				{
+					cbd = { Visibility = Visibility.Collapsed }
+				};
+				NavigateToPage(applyingThemeControl);
+				StyleManager.SetAppTheme(theme);
+				// The preview page stays up for 2 seconds after the theme is applied, then it is
+				// popped.
+				await Task.Run(delegate
+				{
+					Thread.Sleep(2000);
+				});
+				applyingThemeControl.IsArcsActive = false;
+				PopPage();
+				applyingThemeControl = null;
+			}
+			base.InvalidateVisual();
+		}
+
+		public static async Task RefreshAccountsAsync(IList<Account> users)
+		{
+			MainWindow2 mainWindow = Application.Current.MainWindow as MainWindow2;
+			bool flag = mainWindow != null;
+			if (flag)
+			{
+				await mainWindow.LoadAccountsAsync(users);
+			}
+		}
+
+		/// <summary>
+		/// Every account is saved in parallel. After each save, the progress page shows the share
+		/// done, counter / Count * 100. For example, 3 of 4 saved gives 75%.
+		/// </summary>
+		private async Task LoadAccountsAsync(ICollection<Account> users)
+		{
+			AccountProgressPage progressWindow = new AccountProgressPage(users.Count);
+			int counter = 0;
+			NavigateToPage(progressWindow);
+			// This continuation runs on pool threads, one call per finished save.
+			Action<Task> onAccountSaved = delegate(Task _)
+			{
+				counter++;
+				progressWindow.playlist.StatusLabelBar.Content = counter / (float)users.Count * 100f;
+				progressWindow.contentProgress.Text = ((int)((float)counter / (float)users.Count * 100f)).ToString() + "%";
+				progressWindow.playlist.progress.Value = counter / (float)users.Count * 100f;
+			};
+			await Task.Run(async delegate
+			{
+				// The array is filled by the index passed to ForEachEnumerable, starting at 0, one
+				// slot per account. With no accounts, WhenAll completes at once.
+				Task[] tasks = new Task[users.Count];
+				users.ForEachEnumerable(delegate(Account acc, int index)
+				{
+					Func<Task> saveAccount = async delegate
+					{
+						await Task.Run(delegate
+						{
+							AccountService.aev(acc);
+						}).ContinueWith(onAccountSaved).ConfigureAwait(false);
+					};
+					tasks[index] = saveAccount();
+				}, 0);
+				await Task.WhenAll(tasks).ConfigureAwait(false);
+				await Task.Delay(100);
+				// An empty delegate at Send priority waits until the dispatcher has worked through
+				// its queue before the task completes.
+				await UiDispatcher.pb(delegate
+				{
+				}, DispatcherPriority.Send);
+			}).ConfigureAwait(false);
+		}
+
+		private void IptvTestWeb(object sender, MouseButtonEventArgs e)
+		{
+			Process.Start(StringResolver.Lookup(-465979337));
+		}
+
+		private void CacheClick(object sender, MouseButtonEventArgs e)
+		{
+			ShowOverlayElement(new LibraryPage(GetVersionText()));
+			TogglePanelsHue();
+			DefaultPageIndicator.Opacity = 0.0;
+			SettingsIndicator.Opacity = 0.0;
+			AccountsIndicator.Opacity = 1.0;
+		}
+
+		private void InfoClick(object sender, MouseButtonEventArgs e)
+		{
+			ShowOverlayElement(new SettingsPage());
+			TogglePanelsHue();
+			DefaultPageIndicator.Opacity = 0.0;
+			AccountsIndicator.Opacity = 0.0;
+			SettingsIndicator.Opacity = 1.0;
+		}
+
+		public void ShowDefaultPage()
+		{
+			ShowOverlayElement(new MainPage(false));
+			TogglePanelsHue();
+			DefaultPageIndicator.Opacity = 1.0;
+			AccountsIndicator.Opacity = 0.0;
+			SettingsIndicator.Opacity = 0.0;
+		}
+
+		private void powerClick(object sender, MouseButtonEventArgs e)
+		{
+			ShowDefaultPage();
+		}
+
+		private void cacheReleased(object sender, MouseButtonEventArgs e)
+		{
+			// The main page is rebuilt only when it is not already the page on display. The
+			// indicator opacity marks the current page.
+			bool flag = DefaultPageIndicator.Opacity < 1.0;
+			if (flag)
+			{
+				ShowOverlayElement(new MainPage(false));
+			}
+			TogglePanelsHue();
+			DefaultPageIndicator.Opacity = 1.0;
+			AccountsIndicator.Opacity = 0.0;
+			SettingsIndicator.Opacity = 0.0;
+			// A full blocking collection runs before the player page is pushed.
+			GC.Collect(GC.MaxGeneration, GCCollectionMode.Forced);
+			NavigateToPage(new PlayerPage(null, null));
+		}
+
+		public static void RequestRestart()
+		{
+			PlayerHost.ahn(ControlCode.Restart);
+		}
+
+		public static void RequestShutdown()
+		{
+			PlayerHost.ahn(ControlCode.Shutdown);
+		}
+
+		/// <summary>
+		/// Runs on a pool thread. It waits 500 ms, which lets the fade-out start, then clears the
+		/// search text on the UI thread.
+		/// </summary>
+		private void sendData()
+		{
+			Thread.Sleep(500);
+			UiDispatcher.dmc(ExpandBack2, DispatcherPriority.Send);
+		}
+
+		private void ExpandBack2()
+		{
+			SearchTextBox.Text = StringExtensions.Empty;
+		}
+
+		private void StoryBoardOnCompleted(object sender, EventArgs eventArgs)
+		{
+			SearchResultsPanel.Visibility = Visibility.Hidden;
+		}
+
+		private void StoryBoardExpandOnCompleted(object sender, EventArgs eventArgs)
+		{
+			SearchResultsPanel.Visibility = Visibility.Hidden;
+		}
+
+		/// <summary>
+		/// Holds the window geometry taken on entering full screen or the mini player. Left and Top
+		/// are only set for the mini player.
+		/// </summary>
+		internal sealed class WindowSnapshot
+		{
+			private double width;
+
+			private double height;
+
+			private WindowState windowState;
+
+			private double left;
+
+			private double top;
+
+			public double GetWidth()
+			{
+				return width;
+			}
+
+			public void SetWidth(double value)
+			{
+				width = value;
+			}
+
+			public double GetHeight()
+			{
+				return height;
+			}
+
+			public void SetHeight(double value)
+			{
+				height = value;
+			}
+
+			public WindowState GetWindowState()
+			{
+				return windowState;
+			}
+
+			public void SetWindowState(WindowState value)
+			{
+				windowState = value;
+			}
+
+			public double Left
+			{
+				get { return left; }
+				set { left = value; }
+			}
+
+			public double Top
+			{
+				get { return top; }
+				set { top = value; }
+			}
+		}
+	}
+}

@@ -1,0 +1,96 @@
+namespace App.Player
+{
+    using libmpv.Extensions;
+    using libmpv.Player;
+    using belreren.M3U.Models;
+    using System.Collections.Generic;
+    using System.Threading;
+    using System.Threading.Tasks;
+    using System.Windows.Threading;
+
+    public sealed partial class PlayerPage
+    {
+        /// <summary>
+        /// async void, so exceptions thrown here are not seen by the raiser. The error text is
+        /// shown, then a retry runs after 1.5 s only when retrying is allowed and GetStreamUrl
+        /// returns something; otherwise the fallback stream plays.
+        /// </summary>
+        private async void MpvPlayer_MpvEncounteredError(object sender, MpvErrorEventArgs e)
+        {
+            // The VLC element may be null here, and then this is skipped.
+            this.vlcPlayerElement?.Stop();
+            UiDispatcher.Run(() =>
+            {
+                this.NotificationMessage = e.Text;
+            });
+            if (this.CanRetryStream() && this.GetStreamUrl().Any())
+            {
+                // The awaited pause does not block the thread that raised the error.
+                await Task.Delay(1500);
+                UiDispatcher.Run(this.RetryStream);
+            }
+            else
+            {
+                UiDispatcher.Run(this.PlayFallbackStream);
+            }
+        }
+
+        /// <summary>
+        /// async void, so callers cannot await the menu clearing.
+        /// </summary>
+        private async void ResetTrackMenus()
+        {
+            await UiDispatcher.RunAsync(this.ClearTrackMenus);
+        }
+
+        /// <summary>
+        /// Loads only the list that matches the mode, at most 4 entries at a time. A null or empty
+        /// list, or a mode with no case, loads nothing.
+        /// </summary>
+        private async Task LoadEntriesAsync(ConnectMode mediaRendererPlayer = default, CancellationToken cancellationToken = default)
+        {
+            try
+            {
+                switch (mediaRendererPlayer)
+                {
+                    case ConnectMode.VlcPlayer:
+                        // Send is the highest dispatcher priority, so this runs ahead of other
+                        // queued work.
+                        await UiDispatcher.Run(async () =>
+                        {
+                            if (this.playlistEntries?.Count > 0)
+                            {
+                                await ((IEnumerable<M3UEntry>)this.playlistEntries).ParallelForEachAsync<M3UEntry>(ProcessEntryAsync, 4, cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
+                            }
+                        }, DispatcherPriority.Send);
+                        break;
+                    case ConnectMode.MpvPlayer:
+                        await UiDispatcher.Run(async () =>
+                        {
+                            if (this.secondaryEntries?.Count > 0)
+                            {
+                                await ((IEnumerable<M3UEntry>)this.secondaryEntries).ParallelForEachAsync<M3UEntry>(ProcessSecondaryEntryAsync, 4, cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
+                            }
+                        }, DispatcherPriority.Send);
+                        break;
+                    case ConnectMode.FFME:
+                        await UiDispatcher.Run(async () =>
+                        {
+                            if (this.tertiaryEntries?.Count > 0)
+                            {
+                                await ((IEnumerable<M3UEntry>)this.tertiaryEntries).ParallelForEachAsync<M3UEntry>(ProcessTertiaryEntryAsync, 4, cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
+                            }
+                        }, DispatcherPriority.Send);
+                        break;
+                }
+                // Reached only when loading finishes without throwing. On cancellation or failure,
+                // the empty catch swallows the exception and the source stays in place.
+                this.entriesCancellation?.Dispose();
+                this.entriesCancellation = null;
+            }
+            catch
+            {
+            }
+        }
+    }
+}
