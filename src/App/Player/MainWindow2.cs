@@ -110,6 +110,8 @@ namespace App.Player {
 
 		public static SettingsMng SettingsManager = null;
 
+		public static SettingsMng AppSettings => SettingsManager;
+
 		private string GetVersionText()
 		{
 			return versionText;

@@ -14,7 +14,7 @@ namespace belreren.Config {
 			get;
 			set;
 		}
-		[libmpv.Json.JsonDefaultValueAttribute("450.0d")]
+		[libmpv.Json.JsonDefaultValueAttribute("450.0")]
 		public double Height {
 			get;
 			set;
