@@ -4,11 +4,12 @@ using belreren.Themes;
 public sealed class PlayerTheme : Theme
 {
     /// <summary>
-    /// Sets the display name when the theme is constructed, so every instance from Create gets it.
+    /// Sets the display name and dictionary when the theme is constructed, so every instance from Create gets them.
     /// </summary>
     public PlayerTheme()
     {
         Name = StringResolver.Lookup(-465992331);
+        Source = new System.Uri("/belreren/Themes/PlayerTheme.xaml", System.UriKind.Relative);
     }
 	
 	public static PlayerTheme Create()

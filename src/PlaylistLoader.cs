@@ -74,7 +74,7 @@ public sealed partial class PlaylistLoader {
     return await Task.Run( () => ReadContent( address ), token ).ConfigureAwait( false );
   }
 
-  private static HttpWebRequest CreateRequest( string url ) {
+  internal static HttpWebRequest CreateRequest( string url ) {
     var uri = new Uri( url );
     var request = (HttpWebRequest) WebRequest.Create( uri );
     request.Method = StringResolver.Lookup( -465991146 );

@@ -5,7 +5,7 @@ public sealed class ThemeProvider {
   /// <summary>
   /// Each accessor returns the theme from its own source; the order defines first to fourth.
   /// </summary>
-  public static belreren.Themes.Theme GetFirstTheme() => PlayerTheme.acp();
+  public static belreren.Themes.Theme GetFirstTheme() => PlayerTheme.Create();
   public static belreren.Themes.Theme GetSecondTheme() => ThemeSourceTwo.aho();
   public static belreren.Themes.Theme GetThirdTheme() => ThemeSourceThree.aet();
   public static belreren.Themes.Theme GetFourthTheme() => ThemeSourceFour.bfl();

@@ -10,7 +10,8 @@ namespace App.Tests {
     public static readonly string Root = Path.Combine( Path.GetTempPath(), "app-tests-" + Guid.NewGuid().ToString( "N" ) );
 
     static TestProfile() {
-      Directory.CreateDirectory( Root );
+      // Personal is the Documents folder, which GetFolderPath reports only once it exists.
+      Directory.CreateDirectory( Path.Combine( Root, "Documents" ) );
       Environment.SetEnvironmentVariable( "HOME", Root );
       Environment.SetEnvironmentVariable( "XDG_CONFIG_HOME", Path.Combine( Root, ".config" ) );
     }

@@ -541,13 +541,20 @@ namespace App.Player {
 			AccountProgressPage progressWindow = new AccountProgressPage(users.Count);
 			int counter = 0;
 			NavigateToPage(progressWindow);
-			// This continuation runs on pool threads, one call per finished save.
-			Action<Task> onAccountSaved = delegate(Task _)
+			// The progress page is updated on the UI thread, one call per finished save, so the
+			// calls never race on the counter.
+			Action showProgress = delegate
 			{
 				counter++;
 				progressWindow.playlist.StatusLabelBar.Content = counter / (float)users.Count * 100f;
 				progressWindow.contentProgress.Text = ((int)((float)counter / (float)users.Count * 100f)).ToString() + "%";
 				progressWindow.playlist.progress.Value = counter / (float)users.Count * 100f;
+			};
+			// This continuation runs on pool threads, so it hands the update to the UI thread and
+			// waits until it is shown.
+			Action<Task> onAccountSaved = delegate(Task _)
+			{
+				UiDispatcher.Invoke(showProgress);
 			};
 			await Task.Run(async delegate
 			{
@@ -567,10 +574,11 @@ namespace App.Player {
 				}, 0);
 				await Task.WhenAll(tasks).ConfigureAwait(false);
 				await Task.Delay(100);
-				// An empty delegate at Send priority waits until the dispatcher has worked through
-				// its queue before the task completes.
+				// Every save and its progress update are done by now, so the progress page is
+				// popped on the UI thread before the task completes.
 				await UiDispatcher.pb(delegate
 				{
+					PopPage();
 				}, DispatcherPriority.Send);
 			}).ConfigureAwait(false);
 		}

@@ -46,20 +46,20 @@ namespace App.Player
 								if (num != 0 && num != 1)
 								{
 									requestContext = new ConnectRequestContext();
-									requestContext.scope = scope;
+									requestContext.Page = scope;
 									// A playlist type of 'X' goes through the Xtream API with
 									// server, credentials and stream format. Any other value goes
 									// through the portal resolver with portal URL and MAC address.
-									if (scope.page.playlistType == 'X')
+									if (scope.owner.playlistType == 'X')
 									{
 										firstTarget = requestContext;
-										awaiter = ConnectApi.GetCategoryAsync(scope.page.GetServerUrl(), scope.page.GetUsername(), scope.page.GetPassword(), scope.page.GetStreamFormat(), scope.categoryId, scope.page.loadCancellation.Token).GetAwaiter();
+										awaiter = ConnectApi.GetCategoryAsync(scope.owner.GetServerUrl(), scope.owner.GetUsername(), scope.owner.GetPassword(), scope.owner.GetStreamFormat(), scope.sourceName, scope.owner.loadCancellation.Token).GetAwaiter();
 										num = 0;
 									}
 									else
 									{
 										secondTarget = requestContext;
-										awaiter = PlayEntryResolver.GetCategoryAsync(scope.categoryId, scope.page.GetPortalUrl(), scope.page.GetMacAddress(), scope.page.loadCancellation.Token).GetAwaiter();
+										awaiter = PlayEntryResolver.GetCategoryAsync(scope.sourceName, scope.owner.GetPortalUrl(), scope.owner.GetMacAddress(), scope.owner.loadCancellation.Token).GetAwaiter();
 										num = 1;
 									}
 									if (!awaiter.IsCompleted)
@@ -84,21 +84,21 @@ namespace App.Player
 								if (num == 0)
 								{
 									firstResult = result;
-									firstTarget.categoryData = firstResult;
+									firstTarget.Result = firstResult;
 									firstTarget = null;
 									firstResult = null;
 								}
 								else
 								{
 									secondResult = result;
-									secondTarget.categoryData = secondResult;
+									secondTarget.Result = secondResult;
 									secondTarget = null;
 									secondResult = null;
 								}
 								// The fetched categories are applied on the UI dispatcher at Send
 								// priority. This must finish before the load token is cancelled
 								// and the follow-up connect starts.
-								awaiter2 = UiDispatcher.InvokeAsync(new Func<Task>(requestContext.ApplyAsync), DispatcherPriority.Send).GetAwaiter();
+								awaiter2 = UiDispatcher.InvokeAsync(new Func<Task>(requestContext.RunSearchAsync), DispatcherPriority.Send).GetAwaiter();
 								if (!awaiter2.IsCompleted)
 								{
 									state = 2;
@@ -116,17 +116,17 @@ namespace App.Player
 							awaiter2.GetResult();
 							// The load token is cancelled and released only after the apply has
 							// finished, and only if nothing else has already cancelled it.
-							if (scope.page.loadCancellation != null && !scope.page.loadCancellation.IsCancellationRequested)
+							if (scope.owner.loadCancellation != null && !scope.owner.loadCancellation.IsCancellationRequested)
 							{
-								scope.page.loadCancellation.Cancel();
-								scope.page.loadCancellation = null;
+								scope.owner.loadCancellation.Cancel();
+								scope.owner.loadCancellation = null;
 							}
 							// If a connect is pending, it runs in Category mode and this task
 							// waits for it. If not, any leftover connect token is cancelled and
 							// cleared.
-							if (scope.page.IsConnectPending())
+							if (scope.owner.IsConnectPending())
 							{
-								TaskAwaiter awaiter3 = scope.page.ConnectAsync(ConnectMode.Category, scope.page.connectCancellation.Token).GetAwaiter();
+								TaskAwaiter awaiter3 = scope.owner.ConnectAsync(ConnectMode.Category, scope.owner.connectCancellation.Token).GetAwaiter();
 								if (!awaiter3.IsCompleted)
 								{
 									state = 3;
@@ -136,10 +136,10 @@ namespace App.Player
 								}
 								awaiter3.GetResult();
 							}
-							else if (scope.page.connectCancellation != null)
+							else if (scope.owner.connectCancellation != null)
 							{
-								scope.page.connectCancellation.Cancel();
-								scope.page.connectCancellation = null;
+								scope.owner.connectCancellation.Cancel();
+								scope.owner.connectCancellation = null;
 							}
 						}
 						else
@@ -222,18 +222,18 @@ namespace App.Player
 				// A selection index of 1 means the label is already a local file path. Any other
 				// index treats the label as something to download, and the returned text is the
 				// subtitle content.
-				string text = ((context.selector.selection.Index == 1) ? context.selector.selection.Label : UpdateChecker.Download(context.selector.selection.Label));
+				string text = ((context.Owner.Selection.Index == 1) ? context.Owner.Selection.Label : UpdateChecker.Download(context.Owner.Selection.Label));
 				if (libmpv.Extensions.StringExtensions.Any(text))
 				{
 					SubtitleFile subtitleFile = new SubtitleFile();
 					subtitleFile.loader = this;
 					subtitleFile.path = null;
-					if (context.selector.selection.Index != 1)
+					if (context.Owner.Selection.Index != 1)
 					{
 						// Downloaded content is written next to the application with the
 						// selector's file name, and an existing file of that name is overwritten.
 						// A local path is used only if the file exists.
-						subtitleFile.path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, StringResolver.Lookup(-465980582) + context.selector.fileName);
+						subtitleFile.path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, StringResolver.Lookup(-465980582) + context.Owner.name);
 						File.WriteAllText(subtitleFile.path, text);
 					}
 					else if (File.Exists(text))
@@ -253,7 +253,7 @@ namespace App.Player
 			internal void ResetArcs()
 			{
 				arcsHost.IsArcsActive = false;
-				context.selector.selection.Page.OnLoadCompleted();
+				context.Owner.Selection.Page.OnLoadCompleted();
 			}
 		}
 
@@ -578,8 +578,8 @@ namespace App.Player
 									catch (Exception exception)
 									{
 										errorContext = new ErrorContext();
-										errorContext.page = page;
-										errorContext.exception = exception;
+										errorContext.Page = page;
+										errorContext.Error = exception;
 										// The error is shown through the dispatcher rather than
 										// thrown, so a failed snapshot does not fault the key
 										// handler.

@@ -125,8 +125,8 @@ namespace App.Player
       private async Task LoadAsync()
       {
         PlayerPage.StreamLoadContext context = new PlayerPage.StreamLoadContext();
-        context.Owner = Page;
-        context.Name = PlaylistName;
+        context.page = Page;
+        context.categoryKey = PlaylistName;
         // A new playlist load cancels any portal connection still in progress. The field is
         // cleared so a fresh source is made further down.
         if (Page.connectCancellation != null && !Page.connectCancellation.IsCancellationRequested)
@@ -136,16 +136,16 @@ namespace App.Player
         }
 
         // An empty name gets the default name, which also makes the PIN check below apply.
-        if (context.Name.IsNullOrEmpty())
+        if (context.categoryKey.IsNullOrEmpty())
         {
-          context.Name = Strings.Lookup(-465980557);
+          context.categoryKey = Strings.Lookup(-465980557);
         }
 
         string pin = MainWindow2.AppSettings.Instance.Pin;
         // A PIN is asked for only when one is set, and either the name is the default one or the
         // address contains one of two markers, ignoring case. Any status other than Success ends
         // the load before the overlay opens and before the current list is cleared.
-        if (pin.Any() && (context.Name == Strings.Lookup(-465980557) || PlaylistUrl.IndexOfAnyArray(new string[2]
+        if (pin.Any() && (context.categoryKey == Strings.Lookup(-465980557) || PlaylistUrl.IndexOfAnyArray(new string[2]
         {
           Strings.Lookup(-465980665),
           Strings.Lookup(-465980643)
@@ -176,9 +176,9 @@ namespace App.Player
         // token to cancel.
         Page.loadCancellation = new CancellationTokenSource();
         Page.connectCancellation = new CancellationTokenSource();
-        context.CancelPage = new ArcsHost();
-        context.CancelPage.CancelClick += context.OnCancelClick;
-        Page.ShowOverlay(context.CancelPage);
+        context.loadingPage = new ArcsHost();
+        context.loadingPage.CancelClick += context.OnCancelClick;
+        Page.ShowOverlay(context.loadingPage);
         Page.emptyHint.Visibility = Visibility.Collapsed;
         Page.playlistEntries.Clear();
         // If the token is cancelled before the task is scheduled, LoadStreamAsync never starts.
@@ -271,32 +271,32 @@ namespace App.Player
       }
     }
 
-    private sealed class RefreshContext
+    private sealed class PlaylistLoadContext
     {
-      public ArcsHost CancelPage;
+      public ArcsHost loadingPage;
 
-      public PlayerPage.TrackMatcher Owner;
+      public PlayerPage.TrackMatcher matcher;
 
       internal void OnCancelClick(object sender, RoutedEventArgs e)
       {
-        if (Owner.page.loadCancellation != null && !Owner.page.loadCancellation.IsCancellationRequested)
+        if (matcher.page.loadCancellation != null && !matcher.page.loadCancellation.IsCancellationRequested)
         {
-          Owner.page.loadCancellation.Cancel();
+          matcher.page.loadCancellation.Cancel();
         }
         UiDispatcher.Invoke(new Action(HideLoading));
       }
 
       internal void HideLoading()
       {
-        CancelPage.IsArcsActive = false;
-        Owner.page.CloseOverlay();
+        loadingPage.IsArcsActive = false;
+        matcher.page.CloseOverlay();
       }
 
-      internal async Task RunRefreshAsync()
+      internal async Task LoadPlaylistAsync()
       {
         PlayerPage.EntryListAdder adder = new PlayerPage.EntryListAdder();
         adder.host = this;
-        adder.items = await PlaylistLoader.LoadFileAsync(Owner.key, Owner.page.loadCancellation.Token);
+        adder.items = await PlaylistLoader.LoadFileAsync(matcher.key, matcher.page.loadCancellation.Token);
         if (adder.items != null && adder.items.Count > 0)
         {
           await UiDispatcher.InvokeAsync(new Action(adder.AddEntriesAndHideLoader));
@@ -307,8 +307,8 @@ namespace App.Player
 
       internal void HideLoadingAfterRefresh()
       {
-        CancelPage.IsArcsActive = false;
-        Owner.page.CloseOverlay();
+        loadingPage.IsArcsActive = false;
+        matcher.page.CloseOverlay();
       }
     }
 
@@ -324,7 +324,7 @@ namespace App.Player
         if (Result?.GetEntries() != null && Result.GetEntries().Count > 0)
         {
           Page.owner.categoryFilter.Visibility = ((!Page.owner.HasCategories()) ? Visibility.Collapsed : Visibility.Visible);
-          Page.owner.allEntries.AddItems((List<M3UEntry>)Result.GetEntries(), Page.owner.loadCancellation.Token);
+          Page.owner.allEntries.ReplaceAll((List<M3UEntry>)Result.GetEntries(), Page.owner.loadCancellation.Token);
         }
         else
         {
@@ -350,7 +350,7 @@ namespace App.Player
           {
             Page.owner.ShowSourceName(Result.GetSourceName());
             Page.owner.categoryFilter.Visibility = ((!Page.owner.HasCategories()) ? Visibility.Collapsed : Visibility.Visible);
-            Page.owner.allEntries.AddItems((List<M3UEntry>)Result.GetEntries(), Page.owner.loadCancellation.Token);
+            Page.owner.allEntries.ReplaceAll((List<M3UEntry>)Result.GetEntries(), Page.owner.loadCancellation.Token);
           }
         }
 
@@ -395,7 +395,7 @@ namespace App.Player
 
       internal void SaveEntries()
       {
-        Owner.loadContext.owner.playlistEntries.AddItems((List<M3UEntry>)Entries, Owner.loadContext.owner.loadCancellation.Token);
+        Owner.loadContext.owner.playlistEntries.ReplaceAll((List<M3UEntry>)Entries, Owner.loadContext.owner.loadCancellation.Token);
         // Once the entries are saved, refresh is disabled and the status text is hidden.
         Owner.loadContext.owner.refreshButton.IsEnabled = false;
         Owner.loadContext.owner.statusText.Visibility = Visibility.Collapsed;
@@ -415,7 +415,7 @@ namespace App.Player
       }
     }
 
-    private sealed partial class PlayerInitializer : IAsyncStateMachine
+    private sealed partial class PlayerInitializer
     {
       public int state;
 

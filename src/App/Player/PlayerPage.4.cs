@@ -136,7 +136,7 @@ namespace App.Player
 				this.mpvPlayer.MediaPaused += this.OnMediaPaused;
 				this.mpvPlayer.MediaResumed += this.OnMediaResumed;
 				this.mpvPlayer.MediaLoaded += this.OnMediaLoaded;
-				this.mpvPlayer.MediaError += this.OnMediaError;
+				this.mpvPlayer.MediaError += this.MpvPlayer_MpvEncounteredError;
 				this.mpvPlayer.MediaFinished += this.OnMediaFinished;
 				this.mpvPlayer.MediaUnloaded += this.OnMediaUnloaded;
 				this.mpvPlayer.MediaTracksChanged += this.OnMediaTracksChanged;
@@ -362,7 +362,7 @@ namespace App.Player
 									// The current programme is picked against the present Unix
 									// time; if none matches, the first guide item is shown
 									// instead.
-									epgFilter.now = StringExtensions.CurrentUnixTimestamp();
+									epgFilter.timestamp = StringExtensions.CurrentUnixTimestamp();
 									this.currentEpgItem = playEntry.EpgFirstOrDefault(new Func<MagEpgItem, bool>(epgFilter.IsCurrentProgram));
 									if (this.currentEpgItem == null)
 									{
@@ -464,13 +464,13 @@ namespace App.Player
 		{
 			public IList items;
 
-			public EntryLoadScope host;
+			public PlaylistLoadContext host;
 
 			internal void AddEntriesAndHideLoader()
 			{
-				this.host.parent.page.playlistEntries.AddEntries((List<M3UEntry>)this.items, this.host.parent.page.loadCancellation.Token);
-				this.host.parent.page.loadMoreButton.IsEnabled = false;
-				this.host.parent.page.loadingIndicator.Visibility = Visibility.Collapsed;
+				this.host.matcher.page.playlistEntries.ReplaceAll((List<M3UEntry>)this.items, this.host.matcher.page.loadCancellation.Token);
+				this.host.matcher.page.loadMoreButton.IsEnabled = false;
+				this.host.matcher.page.loadingIndicator.Visibility = Visibility.Collapsed;
 			}
 		}
 
@@ -486,9 +486,9 @@ namespace App.Player
 				{
 					// The logo column follows the logo setting before entries are added.
 					this.viewHost.page.logoColumn.Visibility = !this.viewHost.page.IsLogoEnabled() ? Visibility.Collapsed : Visibility.Visible;
-					this.viewHost.page.playlistItems.AddEntries((List<M3UEntry>)this.categoryData.GetEntries(), this.viewHost.page.loadCancellation.Token);
+					this.viewHost.page.playlistItems.ReplaceAll((List<M3UEntry>)this.categoryData.GetEntries(), this.viewHost.page.loadCancellation.Token);
 				}
-				this.viewHost.source.IsArcsActive = false;
+				this.viewHost.arcsHost.IsArcsActive = false;
 				this.viewHost.page.RefreshPlaylistView();
 				// The video size is recalculated only while the playlist panel is hidden.
 				if (this.viewHost.page.playlistPanel.Visibility != Visibility.Visible)

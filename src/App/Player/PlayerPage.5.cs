@@ -17,8 +17,6 @@ namespace App.Player
         /// </summary>
         private async void MpvPlayer_MpvEncounteredError(object sender, MpvErrorEventArgs e)
         {
-            // The VLC element may be null here, and then this is skipped.
-            this.vlcPlayerElement?.Stop();
             UiDispatcher.Run(() =>
             {
                 this.NotificationMessage = e.Text;
@@ -47,13 +45,13 @@ namespace App.Player
         /// Loads only the list that matches the mode, at most 4 entries at a time. A null or empty
         /// list, or a mode with no case, loads nothing.
         /// </summary>
-        private async Task LoadEntriesAsync(ConnectMode mediaRendererPlayer = default, CancellationToken cancellationToken = default)
+        private async Task ConnectAsync(ConnectMode mediaRendererPlayer = default, CancellationToken cancellationToken = default)
         {
             try
             {
                 switch (mediaRendererPlayer)
                 {
-                    case ConnectMode.VlcPlayer:
+                    case ConnectMode.Default:
                         // Send is the highest dispatcher priority, so this runs ahead of other
                         // queued work.
                         await UiDispatcher.Run(async () =>
@@ -64,21 +62,21 @@ namespace App.Player
                             }
                         }, DispatcherPriority.Send);
                         break;
-                    case ConnectMode.MpvPlayer:
+                    case ConnectMode.Category:
                         await UiDispatcher.Run(async () =>
                         {
                             if (this.secondaryEntries?.Count > 0)
                             {
-                                await ((IEnumerable<M3UEntry>)this.secondaryEntries).ParallelForEachAsync<M3UEntry>(ProcessSecondaryEntryAsync, 4, cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
+                                await ((IEnumerable<M3UEntry>)this.secondaryEntries).ParallelForEachAsync<M3UEntry>(ProcessEntryAsync, 4, cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
                             }
                         }, DispatcherPriority.Send);
                         break;
-                    case ConnectMode.FFME:
+                    case ConnectMode.Series:
                         await UiDispatcher.Run(async () =>
                         {
                             if (this.tertiaryEntries?.Count > 0)
                             {
-                                await ((IEnumerable<M3UEntry>)this.tertiaryEntries).ParallelForEachAsync<M3UEntry>(ProcessTertiaryEntryAsync, 4, cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
+                                await ((IEnumerable<M3UEntry>)this.tertiaryEntries).ParallelForEachAsync<M3UEntry>(ProcessEntryAsync, 4, cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
                             }
                         }, DispatcherPriority.Send);
                         break;

@@ -112,8 +112,8 @@ namespace App.Player
                         }
                         if (allowed)
                         {
-                            // An empty URL only sets a notification; the load still goes ahead.
-                            if (sourceUrl.IsNullOrEmpty())
+                            // A non-empty title is named in a notification; the load goes ahead either way.
+                            if (!sourceUrl.IsNullOrEmpty())
                             {
                                 owner.NotificationMessage = StringResolver.Lookup(-465974245) + sourceUrl;
                             }
@@ -484,34 +484,36 @@ namespace App.Player
                         }
                         else if (owner.result.GetEntries() != null && owner.result.GetEntries().Count > 0)
                         {
-                            owner.refreshContext.owner.playlistHeader.Visibility = ((!owner.refreshContext.owner.IsPlaylistHeaderVisible()) ? Visibility.Collapsed : Visibility.Visible);
-                            owner.refreshContext.owner.playlistEntries.LoadEntries(owner.result.GetEntries(), owner.refreshContext.owner.loadCancellation.Token);
+                            // A load that returned entries brings its categories along.
+                            owner.refreshContext.page.ApplyCategories(owner.result.GetCategories());
+                            owner.refreshContext.page.playlistHeader.Visibility = ((!owner.refreshContext.page.IsPlaylistHeaderVisible()) ? Visibility.Collapsed : Visibility.Visible);
+                            owner.refreshContext.page.playlistEntries.ReplaceAll(owner.result.GetEntries(), owner.refreshContext.page.loadCancellation.Token);
                         }
                         else
                         {
-                            if (owner.refreshContext.owner.loadCancellation != null && !owner.refreshContext.owner.loadCancellation.IsCancellationRequested)
+                            if (owner.refreshContext.page.loadCancellation != null && !owner.refreshContext.page.loadCancellation.IsCancellationRequested)
                             {
-                                owner.refreshContext.owner.loadCancellation.Cancel();
-                                owner.refreshContext.owner.loadCancellation = null;
+                                owner.refreshContext.page.loadCancellation.Cancel();
+                                owner.refreshContext.page.loadCancellation = null;
                             }
-                            owner.refreshContext.owner.loadCancellation = new CancellationTokenSource();
+                            owner.refreshContext.page.loadCancellation = new CancellationTokenSource();
                             // For source type 'X' nothing is fetched here. The overlay is still
                             // closed and the playlist panel is still shown below.
-                            if (owner.refreshContext.owner.sourceType != 'X')
+                            if (owner.refreshContext.page.sourceType != 'X')
                             {
                                 // The default category name loads every entry; any other name
                                 // loads just that category. The value of fetch, 0 or 1, is both
                                 // the branch taken and the state saved while suspended.
-                                if (owner.refreshContext.categoryName == StringResolver.Lookup(-465980557))
+                                if (owner.refreshContext.categoryKey == StringResolver.Lookup(-465980557))
                                 {
                                     allTarget = owner;
-                                    awaiter = PlayEntryResolver.LoadAllAsync(owner.refreshContext.categoryName, owner.refreshContext.owner.GetSourceUrl(), StringExtensions.Empty, owner.refreshContext.owner.loadCancellation.Token).GetAwaiter();
+                                    awaiter = PlayEntryResolver.LoadAllAsync(owner.refreshContext.categoryKey, owner.refreshContext.page.GetSourceUrl(), StringExtensions.Empty, owner.refreshContext.page.loadCancellation.Token).GetAwaiter();
                                     fetch = 0;
                                 }
                                 else
                                 {
                                     categoryTarget = owner;
-                                    awaiter = PlayEntryResolver.LoadCategoryAsync(owner.refreshContext.categoryName, owner.refreshContext.owner.GetSourceUrl(), StringExtensions.Empty, owner.refreshContext.owner.loadCancellation.Token).GetAwaiter();
+                                    awaiter = PlayEntryResolver.LoadCategoryAsync(owner.refreshContext.categoryKey, owner.refreshContext.page.GetSourceUrl(), StringExtensions.Empty, owner.refreshContext.page.loadCancellation.Token).GetAwaiter();
                                     fetch = 1;
                                 }
                                 if (!awaiter.IsCompleted)
@@ -542,17 +544,17 @@ namespace App.Player
                         // empty fetch leaves the current list and categories as they were.
                         if (fetch != -1 && owner.result.GetEntries() != null && owner.result.GetEntries().Count > 0)
                         {
-                            owner.refreshContext.owner.ApplyCategories(owner.result.GetCategories());
-                            owner.refreshContext.owner.playlistHeader.Visibility = ((!owner.refreshContext.owner.IsPlaylistHeaderVisible()) ? Visibility.Collapsed : Visibility.Visible);
-                            owner.refreshContext.owner.playlistEntries.LoadEntries(owner.result.GetEntries(), owner.refreshContext.owner.loadCancellation.Token);
+                            owner.refreshContext.page.ApplyCategories(owner.result.GetCategories());
+                            owner.refreshContext.page.playlistHeader.Visibility = ((!owner.refreshContext.page.IsPlaylistHeaderVisible()) ? Visibility.Collapsed : Visibility.Visible);
+                            owner.refreshContext.page.playlistEntries.ReplaceAll(owner.result.GetEntries(), owner.refreshContext.page.loadCancellation.Token);
                         }
                         // Reached whether or not anything was loaded, so the overlay always closes
                         // and the playlist panel always ends up visible.
                         owner.refreshContext.loadingPage.IsArcsActive = false;
-                        owner.refreshContext.owner.CloseOverlay();
-                        if (owner.refreshContext.owner.playlistPanel.Visibility != Visibility.Visible)
+                        owner.refreshContext.page.CloseOverlay();
+                        if (owner.refreshContext.page.playlistPanel.Visibility != Visibility.Visible)
                         {
-                            owner.refreshContext.owner.ShowPlaylistPanel();
+                            owner.refreshContext.page.ShowPlaylistPanel();
                         }
                     }
                     catch (Exception exception)
@@ -750,20 +752,20 @@ namespace App.Player
 
         private sealed class SubtitleFile
         {
-            public string subtitlePath;
+            public string path;
 
-            public SubtitleLoader owner;
+            public SubtitleLoader loader;
 
             /// <summary>
             /// Removal runs before adding, so the new file is attached only after whatever was
             /// there has been removed. The notification shows the selection's label, not
-            /// subtitlePath.
+            /// path.
             /// </summary>
-            internal void ApplySubtitle()
+            internal void Apply()
             {
-                owner.context.Owner.trackSelection.Page.mpvPlayer.RemoveSubtitle();
-                owner.context.Owner.trackSelection.Page.mpvPlayer.AddSubtitle(subtitlePath);
-                owner.context.Owner.trackSelection.Page.NotificationMessage = StringResolver.Lookup(-465980597) + owner.context.Owner.trackSelection.Label.SafeFileName();
+                loader.context.Owner.Selection.Page.mpvPlayer.RemoveSubtitle();
+                loader.context.Owner.Selection.Page.mpvPlayer.AddSubtitle(path);
+                loader.context.Owner.Selection.Page.NotificationMessage = StringResolver.Lookup(-465980597) + loader.context.Owner.Selection.Label.SafeFileName();
             }
         }
 

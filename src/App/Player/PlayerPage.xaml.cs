@@ -476,10 +476,10 @@ namespace App.Player
             NotificationMessage = Strings.Lookup(-465974596);
             recordIcon.Fill = (System.Windows.Media.Brush)this.FindResource("rec-active-icon");
             recordIndicator.IsActive = true;
-            // The programme title is shown only while the EPG display is visible and a current
-            // listing exists; otherwise the status line is collapsed and its hide timer stopped.
+            // The scheduled end is shown only while the recording dialog has an end set and it is
+            // kept; otherwise the status line is collapsed and the schedule timer stopped.
             var currentListing = EpgHandlers.GetCurrentEpgListing();
-            if (recordingState.IsEpgVisible() && currentListing != null)
+            if (recordingState.IsEndEnabled() && currentListing != null)
             {
                 statusText.Text = currentListing.ToString();
             }
@@ -497,12 +497,12 @@ namespace App.Player
         }
 
         /// <summary>
-        /// Stops recording through the same toggle handler, and only when the recording indicator
-        /// is not visible. The recording date is reset first.
+        /// Stops recording through the same toggle handler, and only when no scheduled start is
+        /// pending. The recording date is reset first.
         /// </summary>
         private void StopRecordingIfIdle()
         {
-            if (!recordingState.IsRecordingVisible())
+            if (!recordingState.IsStartEnabled())
             {
                 hideTimer.Stop();
                 EpgHandlers.ResetRecordingDate();
@@ -617,8 +617,8 @@ namespace App.Player
             /// </summary>
             internal async Task LoadStreamAsync()
             {
-                var resultContext = new StreamResultContext();
-                resultContext.owner = this;
+                var resultContext = new PlaylistRefresher();
+                resultContext.refreshContext = this;
                 if (categoryKey == Strings.Lookup(-465980557))
                 {
                     if (page.playlistType == 'X')
@@ -642,7 +642,7 @@ namespace App.Player
                     }
                 }
 
-                await UiDispatcher.Invoke<Task>(new Func<Task>(resultContext.ApplyAsync), DispatcherPriority.Send);
+                await UiDispatcher.Invoke<Task>(new Func<Task>(resultContext.RefreshAsync), DispatcherPriority.Send);
 
                 // The load token is cancelled and cleared only after the result has been applied,
                 // so cancelling later does not act on a finished load.
@@ -680,7 +680,7 @@ namespace App.Player
         private sealed class PendingRequestContext
         {
             public string name;
-            public TrackSelection selection;
+            public TrackSelection Selection;
         }
     }
 }

@@ -18,12 +18,8 @@ namespace App.Player
     using System.Windows.Markup;
     using System.Windows.Navigation;
 
-    public sealed class SettingsPage : Page, INotifyPropertyChanged, IComponentConnector
+    public sealed partial class SettingsPage : Page, INotifyPropertyChanged, IComponentConnector
     {
-        private bool contentLoaded;
-        internal TextBox RoamingDirTextBox;
-        internal ComboBox MagComboBox;
-        internal ComboBox ThemeComboBox;
         private bool isAutoUpdate;
         private bool isLogos;
         private bool isAutohidePlaylist;
@@ -416,62 +412,5 @@ namespace App.Player
         {
             this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
-
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0"), DebuggerNonUserCode]
-        public void InitializeComponent()
-        {
-            if (this.contentLoaded)
-            {
-            }
-            else
-            {
-                this.contentLoaded = true;
-                Uri resourceLocator = new Uri(StringResolver.Lookup(-465980474), UriKind.Relative);
-                Application.LoadComponent(this, resourceLocator);
-            }
-        }
-
-        [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0"), EditorBrowsable(EditorBrowsableState.Never)]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    ((Grid) target).Loaded += new RoutedEventHandler(this.OnGridLoaded);
-                    break;
-
-                case 2:
-                    this.RoamingDirTextBox = (TextBox) target;
-                    break;
-
-                case 3:
-                    this.MagComboBox = (ComboBox) target;
-                    break;
-
-                case 4:
-                    ((Hyperlink) target).RequestNavigate += new RequestNavigateEventHandler(this.OnHyperlinkRequestNavigate);
-                    break;
-
-                case 5:
-                    this.ThemeComboBox = (ComboBox) target;
-                    break;
-
-                case 6:
-                    ((Button) target).Click += new RoutedEventHandler(this.OnBrowseRecordingClick);
-                    break;
-
-                case 7:
-                    ((Button) target).Click += new RoutedEventHandler(this.OnBrowseSnapshotsClick);
-                    break;
-
-                default:
-                    this.contentLoaded = true;
-                    break;
-            }
-        }
-
-        [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        internal Delegate CreateHandler(Type delegateType, string handler) => 
-            Delegate.CreateDelegate(delegateType, this, handler);
     }
 }
