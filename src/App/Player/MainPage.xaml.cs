@@ -59,8 +59,8 @@ namespace App.Player {
 		}
 
 		/// <summary>
-		/// An Xtream account (one with a user name) gets its account details first; other
-		/// accounts open without them.
+		/// An Xtream account (one with a user name) or a portal account (one with a MAC address)
+		/// gets its account details first; a playlist opens without them.
 		/// </summary>
 		private async void OnOpenClick(object sender, RoutedEventArgs e)
 		{
@@ -73,6 +73,10 @@ namespace App.Player {
 			if (!string.IsNullOrEmpty(account.Username))
 			{
 				userInfo = await PlaylistLoader.GetUserInfoAsync(ConnectApi.GetAccountUrl(account.Address, account.Username, account.Password), CancellationToken.None);
+			}
+			else if (!string.IsNullOrEmpty(account.Mac))
+			{
+				userInfo = await PlayEntryResolver.GetAccountInfoAsync(account.Address, account.Mac, CancellationToken.None);
 			}
 			MainWindow2.NavigateToPage(new PlayerPage(account, userInfo));
 		}

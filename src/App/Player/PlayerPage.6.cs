@@ -7,7 +7,6 @@ using belreren.M3U.Xtream.Entities;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using System.IO;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
@@ -281,7 +280,7 @@ namespace App.Player
 
 		private string GetMacAddress() => this.account?.Mac;
 
-		private string GetDeviceAddress() => this.GetMacAddress();
+		private string GetDeviceAddress() => this.GetPortalUrl();
 
 		/// <summary>
 		/// The portal address, set only for an account with a MAC address; empty means no portal.

@@ -4,16 +4,16 @@ namespace belreren.M3U.Xtream.Entities {
 	/// for display.
 	/// </summary>
 	public class MagEpgItem {
-		public string name;
+		public string name { get; set; }
 
-		public string descr;
+		public string descr { get; set; }
 
-		public string t_time;
+		public string t_time { get; set; }
 
-		public string t_time_to;
+		public string t_time_to { get; set; }
 
-		public long start_timestamp;
+		public long start_timestamp { get; set; }
 
-		public long stop_timestamp;
+		public long stop_timestamp { get; set; }
 	}
 }
