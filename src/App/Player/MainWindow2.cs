@@ -43,6 +43,10 @@ namespace App.Player {
 		public MainWindow2(string[] args)
 		{
 			InitializeComponent();
+			// The page push and pop effects are started without a target, so they carry the blur as
+			// their own target.
+			Storyboard.SetTarget((Storyboard)FindResource(StringResolver.Lookup(-465979301)), BackgroundBlur);
+			Storyboard.SetTarget((Storyboard)FindResource(StringResolver.Lookup(-465979346)), BackgroundBlur);
 			SettingsManager = new SettingsMng();
 			SettingsManager.LoadConfig();
 			base.Height = SettingsManager.Instance.Height;
