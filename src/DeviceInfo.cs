@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 public sealed class DeviceInfo : PlayEntryResolver {
   public static Task<CategoryData> LoadAsync( string categoryId, string portal, string mac, CancellationToken token ) => GetCategoryAsync( categoryId, portal, mac, token );
 
-  public static Task<CategoryData> ConnectAsync( string name, string portal, string mac, CancellationToken token ) => LoadAllAsync( name, portal, mac, token );
+  public static Task<CategoryData> ConnectAsync( string name, string portal, string mac, CancellationToken token ) => GetCategoryAsync( name, portal, mac, token );
 
   /// <summary>
   /// Signs in to the portal again (with the MAC of its last session) and gives its name, the host;

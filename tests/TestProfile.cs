@@ -10,8 +10,10 @@ namespace App.Tests {
     public static readonly string Root = Path.Combine( Path.GetTempPath(), "app-tests-" + Guid.NewGuid().ToString( "N" ) );
 
     static TestProfile() {
-      // Personal is the Documents folder, which GetFolderPath reports only once it exists.
+      // Personal is the Documents folder and ApplicationData the .config folder, which
+      // GetFolderPath reports only once they exist.
       Directory.CreateDirectory( Path.Combine( Root, "Documents" ) );
+      Directory.CreateDirectory( Path.Combine( Root, ".config" ) );
       Environment.SetEnvironmentVariable( "HOME", Root );
       Environment.SetEnvironmentVariable( "XDG_CONFIG_HOME", Path.Combine( Root, ".config" ) );
     }

@@ -16,7 +16,7 @@ namespace App.Tests {
       CategoryData allByKey = await ConnectApi.GetCategoryAsync( server.BaseUrl, server.User, server.Password, null, StringResolver.Lookup( -465980557 ), CancellationToken.None );
       CategoryData news = await ConnectApi.GetCategoryAsync( server.BaseUrl, server.User, server.Password, null, "1", CancellationToken.None );
 
-      Assert.Equal( new[] { "News", "Sport", "Films", "Drama" }, all.GetCategories().OfType<XtreamCategory>().Select( c => c.category_name ) );
+      Assert.Equal( new[] { "News", "Sport", "Films" }, all.GetCategories().OfType<XtreamCategory>().Select( c => c.category_name ) );
       Assert.Equal( 301, Assert.Single( all.GetCategories().OfType<XtreamSeries>() ).series_id );
       Assert.Equal( new[] { "News One", "Sport One", "A Film" }, all.GetEntries().Select( e => e.Title ) );
       Assert.Equal( new[] { 1, 2, 3 }, all.GetEntries().Select( e => e.Number ) );

@@ -363,11 +363,12 @@ namespace App.Player
 		private string GetStreamUrl() => this.currentUrl;
 
 		/// <summary>
-		/// The layout before the player exists: the hint shows while the list is empty.
+		/// The layout before the player exists: the drop hint shows while the empty player, which
+		/// waits for files and addresses, has nothing in its list; an account fills its own list.
 		/// </summary>
 		private void PrepareLayout()
 		{
-			this.emptyHint.Visibility = this.playlistEntries.Count == 0 ? Visibility.Visible : Visibility.Collapsed;
+			this.emptyHint.Visibility = this.GetAccount() == null && this.playlistEntries.Count == 0 ? Visibility.Visible : Visibility.Collapsed;
 		}
 
 		/// <summary>
@@ -400,9 +401,14 @@ namespace App.Player
 			UiDispatcher.Invoke(new Action(this.ClearTrackMenus));
 		}
 
+		/// <summary>
+		/// Enters full screen from the normal window; from full screen or the mini player it goes
+		/// back to the normal window.
+		/// </summary>
 		private void ToggleFullScreen()
 		{
-			this.mouseState = (int)MainWindow2.ApplyWindowMode(MainWindow2.WindowMode.FullScreen);
+			MainWindow2.WindowMode mode = (MainWindow2.WindowMode)this.mouseState;
+			this.mouseState = (int)MainWindow2.ApplyWindowMode(mode == MainWindow2.WindowMode.Normal ? MainWindow2.WindowMode.FullScreen : mode);
 		}
 
 		/// <summary>

@@ -28,6 +28,11 @@ namespace App.Player
         private readonly List<ArcsHost> overlays = new List<ArcsHost>();
 
         /// <summary>
+        /// The closed loading page that is still fading out; null when none is.
+        /// </summary>
+        private ArcsHost closingOverlay;
+
+        /// <summary>
         /// The logo columns and the logo pass after a load follow the logo setting.
         /// </summary>
         private bool HasCategories() => IsLogoEnabled();
@@ -71,13 +76,18 @@ namespace App.Player
         /// </summary>
         private void CloseOverlay()
         {
-            if (overlays.Count > 0 && !overlays[overlays.Count - 1].IsArcsActive)
+            if (closingOverlay == null && overlays.Count > 0 && !overlays[overlays.Count - 1].IsArcsActive)
             {
                 ArcsHost overlay = overlays[overlays.Count - 1];
                 overlays.RemoveAt(overlays.Count - 1);
                 // The window keeps a closing page until it has faded out, so the next stopped page
                 // is closed only after this one has gone.
-                overlay.Unloaded += (sender, e) => CloseOverlay();
+                closingOverlay = overlay;
+                overlay.Unloaded += (sender, e) =>
+                {
+                    closingOverlay = null;
+                    CloseOverlay();
+                };
                 MainWindow2.PopPage();
             }
         }
