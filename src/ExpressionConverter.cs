@@ -6,8 +6,8 @@ using System.Windows.Data;
 using System.Windows.Markup;
 
 /// <summary>
-/// Converts bound values with a math expression, given as the converter parameter, consisting of constants
-/// and simple 4-operator arithmetic.
+/// Converts bound values with a math expression, given as the converter parameter, consisting of constants,
+/// bound values by index in braces ({0} is the first) and simple 4-operator arithmetic.
 ///
 /// The expression language consists only of 4 operators: +, -, *, /
 /// Order of operations is left to right.
@@ -96,8 +96,8 @@ public class ExpressionConverter : MarkupExtension, IMultiValueConverter, IValue
       // An empty operand, as in "2+" or "-1", makes expression[0] throw. A leading '-' is always
       // read as an operator, so negative constants cannot be written.
       if( _operator < 0 ) {
-        // No operator, check for constant or variable
-        return char.IsDigit( expression[0] ) ? (IEvaluator) new ConstantNode( expression ) : new IntegerNode( expression );
+        // No operator: a constant, or a bound value written as its index in braces, such as {0}
+        return char.IsDigit( expression[0] ) ? (IEvaluator) new ConstantNode( expression ) : new IntegerNode( expression.Trim( '{', '}' ) );
       }
 
       // Return an expression comprised of the current operator between the left and right sub-

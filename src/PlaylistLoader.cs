@@ -16,8 +16,9 @@ using belreren.M3U.Xtream.Entities;
 /// </summary>
 public sealed partial class PlaylistLoader {
   public static async Task<IList> LoadFromFileAsync( string path, CancellationToken token ) {
-    var stream = new FileStream( path, FileMode.Open, FileAccess.Read, FileShare.Read, 4096, FileOptions.Asynchronous );
-    return await LoadFromStreamAsync( stream, token );
+    using( var stream = new FileStream( path, FileMode.Open, FileAccess.Read, FileShare.Read, 4096, FileOptions.Asynchronous ) ) {
+      return await LoadFromStreamAsync( stream, token );
+    }
   }
 
   /// <summary>

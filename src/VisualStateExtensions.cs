@@ -15,7 +15,7 @@ internal static class VisualStateExtensions {
       FilterVisualStateGroups( GetVisualStateGroups( element ), StateNames.ajv().Name );
 
   public static IEnumerable<VisualState> FilterVisualStateGroups( this IEnumerable<VisualStateGroup> groups, string stateName ) =>
-      groups.SelectMany( group => FilterVisualStates( group, stateName ) );
+      groups?.SelectMany( group => FilterVisualStates( group, stateName ) ?? Enumerable.Empty<VisualState>() );
 
   /// <summary>
   /// Returns null for a null group or a group with no states. A blank name means no filtering.

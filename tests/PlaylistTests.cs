@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -21,6 +22,16 @@ namespace App.Tests {
       Assert.Equal( ( 1, "News One", "http://host/news.ts", -1d ), ( news.Number, news.Title, news.Url, news.Duration ) );
       Assert.Equal( ( "news.uk", "http://logo/n.png", "News, World" ), ( news.Id, news.LogoUrl, news.Group ) );
       Assert.Equal( ( 2, "Clip", "http://host/clip.mp4", 125.5 ), ( entries[1].Number, entries[1].Title, entries[1].Url, entries[1].Duration ) );
+    }
+
+    [Fact]
+    public async Task CancelledFileLoadLeavesTheFileFree() {
+      string path = Path.Combine( TestProfile.Use(), "cancelled.m3u" );
+      File.WriteAllText( path, "http://host/a\n" );
+
+      await Assert.ThrowsAnyAsync<OperationCanceledException>( () => PlaylistLoader.LoadFileAsync( path, new CancellationToken( true ) ) );
+
+      using( File.Open( path, FileMode.Open, FileAccess.ReadWrite, FileShare.None ) ) { }
     }
 
     [Fact]

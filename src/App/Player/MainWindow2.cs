@@ -555,9 +555,10 @@ namespace App.Player {
 				progressWindow.playlist.progress.Value = counter / (float)users.Count * 100f;
 			};
 			// This continuation runs on pool threads, so it hands the update to the UI thread and
-			// waits until it is shown.
-			Action<Task> onAccountSaved = delegate(Task _)
+			// waits until it is shown. A failed save rethrows here, so the load fails with it.
+			Action<Task> onAccountSaved = delegate(Task save)
 			{
+				save.GetAwaiter().GetResult();
 				UiDispatcher.Invoke(showProgress);
 			};
 			await Task.Run(async delegate
@@ -576,14 +577,21 @@ namespace App.Player {
 					};
 					tasks[index] = saveAccount();
 				}, 0);
-				await Task.WhenAll(tasks).ConfigureAwait(false);
-				await Task.Delay(100);
-				// Every save and its progress update are done by now, so the progress page is
-				// popped on the UI thread before the task completes.
-				await UiDispatcher.pb(delegate
+				try
 				{
-					PopPage();
-				}, DispatcherPriority.Send);
+					await Task.WhenAll(tasks).ConfigureAwait(false);
+					await Task.Delay(100);
+				}
+				finally
+				{
+					// Every save and its progress update are done by now, so the progress page is
+					// popped on the UI thread before the task completes; after a failed save it is
+					// popped too, and the task then fails with that save's exception.
+					await UiDispatcher.pb(delegate
+					{
+						PopPage();
+					}, DispatcherPriority.Send);
+				}
 			}).ConfigureAwait(false);
 		}
 

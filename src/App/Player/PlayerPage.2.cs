@@ -219,35 +219,42 @@ namespace App.Player
 
 			internal void LoadSubtitle()
 			{
-				// A selection index of 1 means the label is already a local file path. Any other
-				// index treats the label as something to download, and the returned text is the
-				// subtitle content.
-				string text = ((context.Owner.Selection.Index == 1) ? context.Owner.Selection.Label : UpdateChecker.Download(context.Owner.Selection.Label));
-				if (libmpv.Extensions.StringExtensions.Any(text))
+				try
 				{
-					SubtitleFile subtitleFile = new SubtitleFile();
-					subtitleFile.loader = this;
-					subtitleFile.path = null;
-					if (context.Owner.Selection.Index != 1)
+					// A selection index of 1 means the label is already a local file path. Any other
+					// index treats the label as something to download, and the returned text is the
+					// subtitle content.
+					string text = ((context.Owner.Selection.Index == 1) ? context.Owner.Selection.Label : UpdateChecker.Download(context.Owner.Selection.Label));
+					if (libmpv.Extensions.StringExtensions.Any(text))
 					{
-						// Downloaded content is written next to the application with the
-						// selector's file name, and an existing file of that name is overwritten.
-						// A local path is used only if the file exists.
-						subtitleFile.path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, StringResolver.Lookup(-465980582) + context.Owner.name);
-						File.WriteAllText(subtitleFile.path, text);
-					}
-					else if (File.Exists(text))
-					{
-						subtitleFile.path = text;
-					}
-					if (libmpv.Extensions.StringExtensions.Any(subtitleFile.path))
-					{
-						UiDispatcher.Post(subtitleFile.Apply);
+						SubtitleFile subtitleFile = new SubtitleFile();
+						subtitleFile.loader = this;
+						subtitleFile.path = null;
+						if (context.Owner.Selection.Index != 1)
+						{
+							// Downloaded content is written next to the application with the
+							// selector's file name, and an existing file of that name is overwritten.
+							// A local path is used only if the file exists.
+							subtitleFile.path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, StringResolver.Lookup(-465980582) + context.Owner.name);
+							File.WriteAllText(subtitleFile.path, text);
+						}
+						else if (File.Exists(text))
+						{
+							subtitleFile.path = text;
+						}
+						if (libmpv.Extensions.StringExtensions.Any(subtitleFile.path))
+						{
+							UiDispatcher.Post(subtitleFile.Apply);
+						}
 					}
 				}
-				// The reset always runs, even when nothing was loaded or no path was found, so the
-				// busy flag is always cleared and the load always completes.
-				UiDispatcher.Post(ResetArcs);
+				finally
+				{
+					// The reset always runs, even when nothing was loaded, no path was found or
+					// the download or the write threw, so the busy flag is always cleared and the
+					// load always completes.
+					UiDispatcher.Post(ResetArcs);
+				}
 			}
 
 			internal void ResetArcs()
@@ -431,18 +438,17 @@ namespace App.Player
 								}
 								break;
 							case Key.Add:
-								// The bound is checked before stepping, so volume can end at 105.
-								// Likewise, 0 can go down to -5.
+								// Each step is 5, and the volume stays within 0 and 100.
 								if (page.VolumePlayer <= 100.0)
 								{
-									page.VolumePlayer = page.VolumePlayer + 5.0;
+									page.VolumePlayer = Math.Min(100.0, page.VolumePlayer + 5.0);
 								}
 								args.Handled = true;
 								break;
 							case Key.Subtract:
 								if (page.VolumePlayer >= 0.0)
 								{
-									page.VolumePlayer = page.VolumePlayer - 5.0;
+									page.VolumePlayer = Math.Max(0.0, page.VolumePlayer - 5.0);
 								}
 								args.Handled = true;
 								break;
@@ -661,8 +667,8 @@ namespace App.Player
 					}
 					if (hasUserInfoRequest)
 					{
-						// An exception from the request propagates to the catch below and faults
-						// the handler, and on that path the loading flag stays set.
+						// The request gives null, not an exception, on a network error or timeout,
+						// so the cached info is shown and the loading flag is cleared below.
 						MagUserInfo result = awaiter.GetResult();
 						pendingUserInfo = result;
 						userInfo = pendingUserInfo;

@@ -121,6 +121,9 @@ namespace App.Player
 			{
 				return;
 			}
+			// Each play takes the next number. Once a newer play has started, this one stops at
+			// its next await, so it loads no stale stream and leaves the newer play's source alone.
+			int play = ++this.playCount;
 			this.SetLoadingState(true);
 			this.stopMenuItem.IsEnabled = false;
 			// Handlers and the position timer are attached once per page; the flag stops later
@@ -161,6 +164,10 @@ namespace App.Player
 				// The pause gives the stop time to finish before the properties are changed and
 				// the next load begins.
 				await Task.Delay(1000);
+				if (play != this.playCount)
+				{
+					return;
+				}
 			}
 			try
 			{
@@ -179,10 +186,11 @@ namespace App.Player
 				{
 					if (entry != null && entry.Url.Any())
 					{
-						// Any earlier source is disposed and replaced, so each play starts with a
-						// new cancellation token.
+						// Any earlier play's source is cancelled, disposed and replaced, so each play
+						// starts with a new cancellation token.
 						if (this.playCancellation != null)
 						{
+							this.playCancellation.Cancel();
 							this.playCancellation.Dispose();
 							this.playCancellation = null;
 						}
@@ -229,6 +237,10 @@ namespace App.Player
 								// falls through to a second attempt with no token, and the new
 								// token from whichever succeeds replaces the stored one.
 								playEntry = await PlayEntryResolver.ResolveAsync(ConnectMode.Live, this.GetPortalUrl(), entry.Url, entry.Id, this.GetToken(), this.playCancellation.Token);
+								if (play != this.playCount)
+								{
+									return;
+								}
 								if (playEntry != null)
 								{
 									link = playEntry.Link;
@@ -261,6 +273,10 @@ namespace App.Player
 								if (entry.UrlType == ConnectMode.Vod & useTmpLink)
 								{
 									playEntry = await PlayEntryResolver.ResolveAsync(ConnectMode.Vod, this.GetPortalUrl(), entry.Url, entry.Id, this.GetToken(), this.playCancellation.Token);
+									if (play != this.playCount)
+									{
+										return;
+									}
 									if (playEntry != null)
 									{
 										link = playEntry.Link;
@@ -291,6 +307,10 @@ namespace App.Player
 									}
 								}
 							}
+						}
+						if (play != this.playCount)
+						{
+							return;
 						}
 						this.currentEpgItem = null;
 						if (this.EpgListItems != null)
@@ -344,6 +364,10 @@ namespace App.Player
 								// without waiting for the image; the overlay and mini bar copy the
 								// same source after it arrives.
 								BitmapImage bitmap = await LogoLoader.LoadAsync(entry.LogoUrl, this.playCancellation.Token);
+								if (play != this.playCount)
+								{
+									return;
+								}
 								ImageSource imageSource = bitmap;
 								image.Source = imageSource;
 								this.infoOverlay.LogoImage.Source = this.logoImage.Source;
@@ -376,6 +400,10 @@ namespace App.Player
 									// fetches listings separately, and the first listing becomes
 									// the current item.
 									List<XtreamEpgListings> epgListings = await ConnectApi.GetEpgListingsAsync(this.GetAccount(), this.GetUserName(), this.GetPassword(), this.GetServerUrl(), entry.Id, this.playCancellation.Token);
+									if (play != this.playCount)
+									{
+										return;
+									}
 									if (epgListings != null)
 									{
 										this.EpgListItems = new ObservableCollection<MagEpgItem>();
@@ -431,8 +459,12 @@ namespace App.Player
 			}
 			finally
 			{
-				// Runs even when resolution throws, so the loading state is always cleared.
-				this.SetLoadingState(false);
+				// Runs even when resolution throws, so the loading state is always cleared, unless
+				// a newer play is loading.
+				if (play == this.playCount)
+				{
+					this.SetLoadingState(false);
+				}
 			}
 		}
 

@@ -33,6 +33,11 @@ namespace App.Player
 
 		private CancellationTokenSource playCancellation;
 
+		/// <summary>
+		/// The number of plays started, so that a play can tell whether a newer one has begun.
+		/// </summary>
+		private int playCount;
+
 		private MagEpgItem currentEpgItem;
 
 		/// <summary>

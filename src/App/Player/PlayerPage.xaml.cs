@@ -104,12 +104,14 @@ namespace App.Player
                     videoView.VideoCursor = this.hiddenCursor;
                     var storyboard = (System.Windows.Media.Animation.Storyboard)this.FindResource("HideControlsAnimation");
                     // A clone is started so the shared resource storyboard is not modified when
-                    // the Completed handler is attached. A new clone is made on each hide.
+                    // the Completed handler is attached. A new clone is made on each hide. The
+                    // handler is attached before Begin, since each Begin's clocks copy the
+                    // handlers the storyboard has at that moment.
                     var storyboard2 = storyboard.Clone();
+                    storyboard2.Completed += new System.EventHandler(OnHideStoryboardCompleted);
                     storyboard2.Begin(topBar);
                     storyboard2.Begin(controlsBar);
                     storyboard2.Begin(sideBorder);
-                    storyboard2.Completed += new System.EventHandler(OnHideStoryboardCompleted);
                     // Slides the side panel 60 pixels off the right edge over 300 ms, in step with
                     // the fade. It is collapsed when the storyboard completes.
                     var doubleAnimation = new System.Windows.Media.Animation.ThicknessAnimation(new System.Windows.Thickness(0.0, 0.0, -60.0, 0.0), new System.TimeSpan(0, 0, 0, 0, 300));

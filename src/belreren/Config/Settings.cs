@@ -287,7 +287,7 @@ namespace belreren.Config {
 				IsLogo = false,
 				LogoSize = 30,
 				IsOsd = true,
-				AutohidePlaylist = false,
+				AutohidePlaylist = true,
 				Volume = 50,
 				Contrast = 0,
 				Brightness = 0,
