@@ -257,6 +257,10 @@ namespace App.Player
 									// it runs under a new token rather than the first attempt's.
 									this.playCancellation = new CancellationTokenSource();
 									playEntry = await PlayEntryResolver.ResolveAsync(ConnectMode.Live, this.GetPortalUrl(), entry.Url, entry.Id, null, this.playCancellation.Token);
+									if (play != this.playCount)
+									{
+										return;
+									}
 									if (playEntry != null)
 									{
 										link = playEntry.Link;
@@ -287,6 +291,10 @@ namespace App.Player
 										// Unlike the live branch, the no-token retry for VOD keeps
 										// the same cancellation source.
 										playEntry = await PlayEntryResolver.ResolveAsync(ConnectMode.Vod, this.GetPortalUrl(), entry.Url, entry.Id, null, this.playCancellation.Token);
+										if (play != this.playCount)
+										{
+											return;
+										}
 										if (playEntry != null)
 										{
 											link = playEntry.Link;
@@ -307,10 +315,6 @@ namespace App.Player
 									}
 								}
 							}
-						}
-						if (play != this.playCount)
-						{
-							return;
 						}
 						this.currentEpgItem = null;
 						if (this.EpgListItems != null)
