@@ -4,8 +4,8 @@ using System.Windows;
 using System.Windows.Threading;
 
 /// <summary>
-/// Runs work on the application's UI thread. Invoke waits for the work; InvokeAsync, Run and
-/// RunAsync return a task that ends with it; Post and BeginInvoke queue it and return at once.
+/// Runs work on the application's UI thread. Invoke waits for the work; InvokeAsync returns a
+/// task that ends with it; Post queues it and returns at once.
 /// </summary>
 public static class UiDispatcher {
   private static Dispatcher Dispatcher => Application.Current.Dispatcher;
@@ -24,21 +24,4 @@ public static class UiDispatcher {
   public static void InvokeWithPriority( Action action, DispatcherPriority priority ) => Dispatcher.Invoke( action, priority );
 
   public static void Post( Action action ) => Dispatcher.BeginInvoke( action );
-
-  public static void BeginInvoke( Action action ) => Post( action );
-
-  public static void Run( Action action ) => Post( action );
-
-  public static Task Run( Func<Task> func, DispatcherPriority priority ) => InvokeAsync( func, priority );
-
-  public static Task RunAsync( Action action ) => InvokeAsync( action );
-
-  // The names MainWindow2 and UpdateChecker use for the same calls.
-  public static T pb<T>( Func<T> func, DispatcherPriority priority ) => Invoke( func, priority );
-
-  public static Task pb( Action action, DispatcherPriority priority ) => InvokeAsync( action, priority );
-
-  public static void pd( Action action ) => Post( action );
-
-  public static void dmc( Action action, DispatcherPriority priority ) => InvokeWithPriority( action, priority );
 }

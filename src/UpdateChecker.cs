@@ -36,7 +36,7 @@ public sealed class UpdateChecker
                 // An update is offered only when the published date is strictly later than the
                 // build date; equal dates do nothing.
                 if (nowDate < updtVer)
-                    await UiDispatcher.pb<Task>(async () =>
+                    await UiDispatcher.Invoke<Task>(async () =>
                     {
                         UpdateResult result = await PortalService.bzu((PlayerPage)null,
                           StringResolver.Lookup(-465991060) + ver[StringResolver.Lookup(-465991094)]

@@ -87,7 +87,7 @@ namespace App.Player {
 					bool connected = await CheckConnectionAsync();
 					if (!connected)
 					{
-						UiDispatcher.pd(delegate
+						UiDispatcher.Post(delegate
 						{
 							Visibility = Visibility.Collapsed;
 							StatusWindow window = new StatusWindow(false);
@@ -96,7 +96,7 @@ namespace App.Player {
 					}
 					else
 					{
-						await UiDispatcher.pb<Task>(async delegate
+						await UiDispatcher.Invoke<Task>(async delegate
 						{
 							if (SettingsManager.Instance.AutoUpdate)
 							{
@@ -587,7 +587,7 @@ namespace App.Player {
 					// Every save and its progress update are done by now, so the progress page is
 					// popped on the UI thread before the task completes; after a failed save it is
 					// popped too, and the task then fails with that save's exception.
-					await UiDispatcher.pb(delegate
+					await UiDispatcher.InvokeAsync(delegate
 					{
 						PopPage();
 					}, DispatcherPriority.Send);
@@ -667,7 +667,7 @@ namespace App.Player {
 		private void sendData()
 		{
 			Thread.Sleep(500);
-			UiDispatcher.dmc(ExpandBack2, DispatcherPriority.Send);
+			UiDispatcher.InvokeWithPriority(ExpandBack2, DispatcherPriority.Send);
 		}
 
 		private void ExpandBack2()

@@ -73,7 +73,7 @@ namespace App.Player
 
         // This is queued after ApplyEntries has finished, so the overlay closes only once the
         // entries are shown.
-        UiDispatcher.BeginInvoke(new Action(HideLoadingAfterImport));
+        UiDispatcher.Post(new Action(HideLoadingAfterImport));
       }
 
       internal void HideLoadingAfterImport()
@@ -302,7 +302,7 @@ namespace App.Player
           await UiDispatcher.InvokeAsync(new Action(adder.AddEntriesAndHideLoader));
         }
 
-        UiDispatcher.BeginInvoke(new Action(HideLoadingAfterRefresh));
+        UiDispatcher.Post(new Action(HideLoadingAfterRefresh));
       }
 
       internal void HideLoadingAfterRefresh()

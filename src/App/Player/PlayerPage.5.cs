@@ -17,7 +17,7 @@ namespace App.Player
         /// </summary>
         private async void MpvPlayer_MpvEncounteredError(object sender, MpvErrorEventArgs e)
         {
-            UiDispatcher.Run(() =>
+            UiDispatcher.Post(() =>
             {
                 this.NotificationMessage = e.Text;
             });
@@ -25,11 +25,11 @@ namespace App.Player
             {
                 // The awaited pause does not block the thread that raised the error.
                 await Task.Delay(1500);
-                UiDispatcher.Run(this.RetryStream);
+                UiDispatcher.Post(this.RetryStream);
             }
             else
             {
-                UiDispatcher.Run(this.PlayFallbackStream);
+                UiDispatcher.Post(this.PlayFallbackStream);
             }
         }
 
@@ -38,7 +38,7 @@ namespace App.Player
         /// </summary>
         private async void ResetTrackMenus()
         {
-            await UiDispatcher.RunAsync(this.ClearTrackMenus);
+            await UiDispatcher.InvokeAsync(this.ClearTrackMenus);
         }
 
         /// <summary>
@@ -54,7 +54,7 @@ namespace App.Player
                     case ConnectMode.Default:
                         // Send is the highest dispatcher priority, so this runs ahead of other
                         // queued work.
-                        await UiDispatcher.Run(async () =>
+                        await UiDispatcher.InvokeAsync(async () =>
                         {
                             if (this.playlistEntries?.Count > 0)
                             {
@@ -63,7 +63,7 @@ namespace App.Player
                         }, DispatcherPriority.Send);
                         break;
                     case ConnectMode.Category:
-                        await UiDispatcher.Run(async () =>
+                        await UiDispatcher.InvokeAsync(async () =>
                         {
                             if (this.secondaryEntries?.Count > 0)
                             {
@@ -72,7 +72,7 @@ namespace App.Player
                         }, DispatcherPriority.Send);
                         break;
                     case ConnectMode.Series:
-                        await UiDispatcher.Run(async () =>
+                        await UiDispatcher.InvokeAsync(async () =>
                         {
                             if (this.tertiaryEntries?.Count > 0)
                             {
