@@ -6,7 +6,7 @@ public sealed class ThemeProvider {
   /// Each accessor returns the theme from its own source; the order defines first to fourth.
   /// </summary>
   public static belreren.Themes.Theme GetFirstTheme() => PlayerTheme.Create();
-  public static belreren.Themes.Theme GetSecondTheme() => ThemeSourceTwo.aho();
-  public static belreren.Themes.Theme GetThirdTheme() => ThemeSourceThree.aet();
-  public static belreren.Themes.Theme GetFourthTheme() => ThemeSourceFour.bfl();
+  public static belreren.Themes.Theme GetSecondTheme() => ThemeSourceTwo.Create();
+  public static belreren.Themes.Theme GetThirdTheme() => ThemeSourceThree.Create();
+  public static belreren.Themes.Theme GetFourthTheme() => ThemeSourceFour.Create();
 }

@@ -11,7 +11,7 @@ public sealed class ThemeSourceThree : Theme
         Source = new System.Uri("/belreren/Themes/ThemeSourceThree.xaml", System.UriKind.Relative);
     }
 
-    public static ThemeSourceThree aet()
+    public static ThemeSourceThree Create()
     {
         return new ThemeSourceThree();
     }

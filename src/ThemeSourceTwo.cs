@@ -11,7 +11,7 @@ public sealed class ThemeSourceTwo : Theme
         Source = new System.Uri("/belreren/Themes/ThemeSourceTwo.xaml", System.UriKind.Relative);
     }
 
-    public static ThemeSourceTwo aho()
+    public static ThemeSourceTwo Create()
     {
         return new ThemeSourceTwo();
     }

@@ -38,13 +38,13 @@ public sealed class UpdateChecker
                 if (nowDate < updtVer)
                     await UiDispatcher.Invoke<Task>(async () =>
                     {
-                        UpdateResult result = await PortalService.bzu((PlayerPage)null,
+                        UpdateResult result = await QuestionBox.AskAsync(null,
                           StringResolver.Lookup(-465991060) + ver[StringResolver.Lookup(-465991094)]
-                          + StringResolver.Lookup(-465991077), StringResolver.Lookup(-465991115), default(DispatchOption));
+                          + StringResolver.Lookup(-465991077), StringResolver.Lookup(-465991115), QuestionButtons.YesNo);
 
-                        // Only the default result counts as acceptance; every other result leaves
+                        // Only Yes counts as acceptance; every other result leaves
                         // settings untouched.
-                        if (result == default(UpdateResult))
+                        if (result == UpdateResult.Yes)
                         {
                             // The flag is saved before the updater starts so the choice survives
                             // the shutdown.

@@ -9,10 +9,10 @@ using System.Windows;
 /// </summary>
 internal static class VisualStateExtensions {
   public static IEnumerable<VisualStateGroup> GetVisualStateGroups( this FrameworkElement element ) =>
-      FindVisualStateGroups( element, StateGroupNames.aha().Name );
+      FindVisualStateGroups( element, StateGroupNames.All().Name );
 
   public static IEnumerable<VisualState> GetAllVisualStates( this FrameworkElement element ) =>
-      FilterVisualStateGroups( GetVisualStateGroups( element ), StateNames.ajv().Name );
+      FilterVisualStateGroups( GetVisualStateGroups( element ), StateNames.All().Name );
 
   public static IEnumerable<VisualState> FilterVisualStateGroups( this IEnumerable<VisualStateGroup> groups, string stateName ) =>
       groups?.SelectMany( group => FilterVisualStates( group, stateName ) ?? Enumerable.Empty<VisualState>() );

@@ -10,10 +10,10 @@ namespace App.Tests {
       TestProfile.Use();
       var xtream = new Account { Name = "b/x", Address = "http://host:8080", Username = "u", Password = "p" };
       var portal = new Account { Name = "a", Address = "http://portal", Mac = "00:1A:79:00:00:01" };
-      AccountService.aev( xtream );
-      AccountService.aev( portal );
+      AccountService.Save( xtream );
+      AccountService.Save( portal );
       xtream.Password = "q";
-      AccountService.aev( xtream );
+      AccountService.Save( xtream );
 
       var loaded = AccountService.GetAccounts();
       Assert.Equal( new[] { "a", "b/x" }, loaded.Select( a => a.Name ) );

@@ -10,6 +10,6 @@ namespace App.Player {
   public static class PlayerHost {
     public static bool IsRunning { get; private set; }
 
-    public static void ahn( ControlCode code ) => IsRunning = code == ControlCode.Restart;
+    public static void Send( ControlCode code ) => IsRunning = code == ControlCode.Restart;
   }
 }

@@ -17,7 +17,7 @@ namespace App.Player {
 		/// <summary>
 		/// Saves one account, replacing the saved account of the same name.
 		/// </summary>
-		public static void aev(Account account)
+		public static void Save(Account account)
 		{
 			Directory.CreateDirectory(GetFolder());
 			File.WriteAllText(GetPath(account), JsonWriter.ToJson(account), StringExtensions.UTF8);

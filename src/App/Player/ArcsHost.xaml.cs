@@ -40,12 +40,4 @@ namespace App.Player {
 			CancelClick?.Invoke(this, e);
 		}
 	}
-
-	/// <summary>
-	/// The busy overlay under the name the theme switch uses; cbd is its content panel.
-	/// </summary>
-	public sealed class ThemePreviewPage : ArcsHost
-	{
-		public FrameworkElement cbd => contentPanel;
-	}
 }

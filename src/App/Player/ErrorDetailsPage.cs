@@ -17,10 +17,9 @@ namespace App.Player
 
         private void Page_Loaded(object sender, RoutedEventArgs e)
         {
-            ConfigWindow window = new ConfigWindow();
-            window.SetErrorPage("Error Information");
+            SearchResult result = new SearchResult { HeaderText = "Error Information" };
 
-            MainWindow2.ShowSearchResult(window);
+            MainWindow2.ShowSearchResult(result);
         }
 
         /// <summary>

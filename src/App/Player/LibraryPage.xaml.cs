@@ -24,8 +24,7 @@ namespace App.Player {
 
 		private void OnPageLoaded(object sender, RoutedEventArgs e)
 		{
-			SearchResult result = new SearchResult();
-			result.oz("Accounts");
+			SearchResult result = new SearchResult { HeaderText = "Accounts" };
 			MainWindow2.ShowSearchResult(result);
 		}
 

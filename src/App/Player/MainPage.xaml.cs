@@ -35,10 +35,12 @@ namespace App.Player {
 
 		private void OnPageLoaded(object sender, RoutedEventArgs e)
 		{
-			SearchResult result = new SearchResult();
-			result.oz("Home");
-			result.dly(OnSearchTextChanged);
-			result.dlz(matchCount);
+			SearchResult result = new SearchResult
+			{
+				HeaderText = "Home",
+				SearchHandler = OnSearchTextChanged,
+				Suggestion = matchCount
+			};
 			MainWindow2.ShowSearchResult(result);
 			if (isStartup && accounts.Count > 0)
 			{

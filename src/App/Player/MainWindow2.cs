@@ -379,30 +379,30 @@ namespace App.Player {
 			storyboard2.Completed += StoryBoardExpandOnCompleted;
 			storyboard2.Begin(SearchResultsPanel);
 			searchOpen = false;
-			HeaderText.Text = result.oz();
+			HeaderText.Text = result.HeaderText;
 			// The previous result's handler is removed before a new one is added, so handlers from
 			// earlier results never stack on the text box.
 			if (searchTextChanged != null)
 			{
 				SearchTextBox.TextChanged -= searchTextChanged;
 			}
-			if (result.dly() != null)
+			if (result.SearchHandler != null)
 			{
 				SearchPlaceholder.Visibility = Visibility.Visible;
-				searchTextChanged = result.dly();
-				SearchTextBox.TextChanged += result.dly();
+				searchTextChanged = result.SearchHandler;
+				SearchTextBox.TextChanged += result.SearchHandler;
 			}
 			else
 			{
 				SearchPlaceholder.Visibility = Visibility.Collapsed;
 			}
-			if (result.dlz() != null)
+			if (result.Suggestion != null)
 			{
 				// The suggestion host holds at most one child. Its width follows that child so the
 				// search margin calculation above can read it.
 				SuggestionHost.Children.RemoveRange(0, SuggestionHost.Children.Count);
-				SuggestionHost.Width = ((FrameworkElement)result.dlz()).Width;
-				SuggestionHost.Children.Add(result.dlz());
+				SuggestionHost.Width = ((FrameworkElement)result.Suggestion).Width;
+				SuggestionHost.Children.Add(result.Suggestion);
 			}
 			else
 			{
@@ -507,9 +507,9 @@ namespace App.Player {
 			else
 			{
 				SettingsManager.Instance.Theme = themeSelected;
-				ThemePreviewPage applyingThemeControl = new ThemePreviewPage
+				ArcsHost applyingThemeControl = new ArcsHost
 				{
-					cbd = { Visibility = Visibility.Collapsed }
+					contentPanel = { Visibility = Visibility.Collapsed }
 				};
 				NavigateToPage(applyingThemeControl);
 				StyleManager.SetAppTheme(theme);
@@ -572,7 +572,7 @@ namespace App.Player {
 					{
 						await Task.Run(delegate
 						{
-							AccountService.aev(acc);
+							AccountService.Save(acc);
 						}).ContinueWith(onAccountSaved).ConfigureAwait(false);
 					};
 					tasks[index] = saveAccount();
@@ -652,12 +652,12 @@ namespace App.Player {
 
 		public static void RequestRestart()
 		{
-			PlayerHost.ahn(ControlCode.Restart);
+			PlayerHost.Send(ControlCode.Restart);
 		}
 
 		public static void RequestShutdown()
 		{
-			PlayerHost.ahn(ControlCode.Shutdown);
+			PlayerHost.Send(ControlCode.Shutdown);
 		}
 
 		/// <summary>

@@ -285,16 +285,15 @@ namespace App.Player
 
         private void OnGridLoaded(object sender, RoutedEventArgs e)
         {
-            SearchResult result = new SearchResult();
-            result.oz(StringResolver.Lookup(-465981395));
+            SearchResult result = new SearchResult { HeaderText = StringResolver.Lookup(-465981395) };
             MainWindow2.ShowSearchResult(result);
         }
 
         private async void ApplyTheme(Theme theme)
         {
-            ThemePreviewPage previewPage = new ThemePreviewPage
+            ArcsHost previewPage = new ArcsHost
             {
-                cbd = { Visibility = Visibility.Collapsed }
+                contentPanel = { Visibility = Visibility.Collapsed }
             };
             MainWindow2.NavigateToPage(previewPage);
             StyleManager.SetAppTheme(Application.Current.Resources, theme);
