@@ -30,8 +30,6 @@ namespace App.Player {
 			Normal = 2
 		}
 
-		private string versionText;
-
 		private WindowSnapshot savedWindow;
 
 		private bool searchOpen;
@@ -47,32 +45,29 @@ namespace App.Player {
 			// their own target.
 			Storyboard.SetTarget((Storyboard)FindResource(StringResolver.Lookup(-465979301)), BackgroundBlur);
 			Storyboard.SetTarget((Storyboard)FindResource(StringResolver.Lookup(-465979346)), BackgroundBlur);
-			SettingsManager = new SettingsMng();
-			SettingsManager.LoadConfig();
-			base.Height = SettingsManager.Instance.Height;
-			base.Width = SettingsManager.Instance.Width;
-			bool isMaximized = SettingsManager.Instance.IsMaximized;
-			if (isMaximized)
+			AppSettings = new SettingsMng();
+			AppSettings.LoadConfig();
+			base.Height = AppSettings.Instance.Height;
+			base.Width = AppSettings.Instance.Width;
+			if (AppSettings.Instance.IsMaximized)
 			{
 				base.WindowState = WindowState.Maximized;
 			}
 			// A theme name starting with 'D' applies no theme here. Any other name is looked up,
 			// and an unknown name leaves the current theme as it is.
-			bool flag = SettingsManager.Instance.Theme.FirstOrDefault() != 'D';
-			if (flag)
+			if (AppSettings.Instance.Theme.FirstOrDefault() != 'D')
 			{
-				Theme theme = Theme.FromName(SettingsManager.Instance.Theme);
-				bool flag2 = theme != null;
-				if (flag2)
+				Theme theme = Theme.FromName(AppSettings.Instance.Theme);
+				if (theme != null)
 				{
 					StyleManager.SetAppTheme(theme);
 				}
 			}
 			Version version = Assembly.GetExecutingAssembly().GetName().Version;
-			SetVersionText(string.Format(StringResolver.Lookup(-465979189), version.Major, version.Minor, version.Build, version.Revision));
+			VersionText = string.Format(StringResolver.Lookup(-465979189), version.Major, version.Minor, version.Build, version.Revision);
 			// The window title is a format string, with "{0}" in the XAML, that receives the
 			// version text.
-			base.Title = string.Format(base.Title, GetVersionText());
+			base.Title = string.Format(base.Title, VersionText);
 			Rect workArea = SystemParameters.WorkArea;
 			// Centers the window in the work area. For example, a 1040 x 720 window in a 1920 x
 			// 1040 work area at 0,0 gets Left 440 and Top 160.
@@ -98,7 +93,7 @@ namespace App.Player {
 					{
 						await UiDispatcher.Invoke<Task>(async delegate
 						{
-							if (SettingsManager.Instance.AutoUpdate)
+							if (AppSettings.Instance.AutoUpdate)
 							{
 								UpdateChecker.LaunchUpdateIfPending();
 								await UpdateChecker.CheckForUpdatesAsync();
@@ -112,26 +107,16 @@ namespace App.Player {
 			};
 		}
 
-		public static SettingsMng SettingsManager = null;
+		public static SettingsMng AppSettings = null;
 
-		public static SettingsMng AppSettings => SettingsManager;
-
-		private string GetVersionText()
-		{
-			return versionText;
-		}
-
-		private void SetVersionText(string value)
-		{
-			versionText = value;
-		}
+		private string VersionText { get; set; }
 
 		private void MainWindow_OnClosing(object sender, CancelEventArgs e)
 		{
-			SettingsManager.Instance.IsMaximized = (base.WindowState == WindowState.Maximized);
-			SettingsManager.Instance.Width = base.Width;
-			SettingsManager.Instance.Height = base.Height;
-			SettingsManager.SaveConfig();
+			AppSettings.Instance.IsMaximized = (base.WindowState == WindowState.Maximized);
+			AppSettings.Instance.Width = base.Width;
+			AppSettings.Instance.Height = base.Height;
+			AppSettings.SaveConfig();
 			// This blocks the UI thread for 200 ms after saving, before closing continues.
 			Thread.Sleep(200);
 		}
@@ -145,12 +130,12 @@ namespace App.Player {
 			}
 		}
 
-		private void TheImage_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+		private void CloseMenuOverlay_MouseUp(object sender, MouseButtonEventArgs e)
 		{
-			TogglePanelsHue();
+			CloseSideMenu();
 		}
 
-		private void Back_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+		private void MenuToggleButton_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
 		{
 			CloseMenuOverlay.Visibility = Visibility.Visible;
 			ChangePageAnimation(StringResolver.Lookup(-465979171), SidePanel);
@@ -162,7 +147,7 @@ namespace App.Player {
 			return Task.Run(() => network.IsInternetAvailable());
 		}
 
-		private void TogglePanelsHue()
+		private void CloseSideMenu()
 		{
 			ChangePageAnimation(StringResolver.Lookup(-465979230), SidePanel);
 			ChangePageAnimation(StringResolver.Lookup(-465979080), CloseMenuOverlay);
@@ -184,11 +169,11 @@ namespace App.Player {
 			ChangePageAnimation(StringResolver.Lookup(-465979122), SearchPlaceholder);
 			await Task.Run(delegate
 			{
-				sendData();
+				ClearSearchTextAfterFade();
 			});
 		}
 
-		private void Grid_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+		private void SearchToggleButton_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
 		{
 			if (searchOpen)
 			{
@@ -259,9 +244,9 @@ namespace App.Player {
 			case WindowMode.FullScreen:
 			{
 				WindowSnapshot snapshot = new WindowSnapshot();
-				snapshot.SetWidth(base.Width);
-				snapshot.SetHeight(base.Height);
-				snapshot.SetWindowState(base.WindowState);
+				snapshot.Width = base.Width;
+				snapshot.Height = base.Height;
+				snapshot.WindowState = base.WindowState;
 				savedWindow = snapshot;
 				// The window is hidden while its style, resize mode and state change, then shown
 				// again once it is borderless and maximized.
@@ -276,9 +261,9 @@ namespace App.Player {
 			case WindowMode.MiniPlayer:
 			{
 				WindowSnapshot snapshot = new WindowSnapshot();
-				snapshot.SetWidth(base.Width);
-				snapshot.SetHeight(base.Height);
-				snapshot.SetWindowState(base.WindowState);
+				snapshot.Width = base.Width;
+				snapshot.Height = base.Height;
+				snapshot.WindowState = base.WindowState;
 				snapshot.Left = base.Left;
 				snapshot.Top = base.Top;
 				savedWindow = snapshot;
@@ -299,12 +284,12 @@ namespace App.Player {
 			// This case is only reached while the window is not in Normal mode, so savedWindow was
 			// set by the FullScreen or MiniPlayer case. It is cleared afterwards.
 			case WindowMode.Normal:
-				base.WindowState = savedWindow.GetWindowState();
+				base.WindowState = savedWindow.WindowState;
 				base.Topmost = false;
 				base.MinHeight = 180.0;
 				base.MinWidth = 320.0;
-				base.Height = savedWindow.GetHeight();
-				base.Width = savedWindow.GetWidth();
+				base.Height = savedWindow.Height;
+				base.Width = savedWindow.Width;
 				base.ResizeMode = ResizeMode.CanResize;
 				base.WindowStyle = WindowStyle.SingleBorderWindow;
 				savedWindow = null;
@@ -317,32 +302,27 @@ namespace App.Player {
 		{
 			// A direct cast is used here, unlike the other helpers. A main window of another type
 			// throws instead of returning null.
-			Window window = Application.Current.MainWindow;
-			return ((MainWindow2)window)?.SearchTextBox.Text;
+			return ((MainWindow2)Application.Current.MainWindow)?.SearchTextBox.Text;
 		}
 
 		public static void NavigateToPage(Page page)
 		{
-			Window window = Application.Current.MainWindow;
-			((MainWindow2)window)?.PushPage(page);
+			((MainWindow2)Application.Current.MainWindow)?.PushPage(page);
 		}
 
 		public static void PopPage()
 		{
-			Window window = Application.Current.MainWindow;
-			((MainWindow2)window)?.RemoveTopPage();
+			((MainWindow2)Application.Current.MainWindow)?.RemoveTopPage();
 		}
 
 		public static void ClearPages()
 		{
-			Window window = Application.Current.MainWindow;
-			((MainWindow2)window)?.RemoveAllPages();
+			((MainWindow2)Application.Current.MainWindow)?.RemoveAllPages();
 		}
 
 		public static void ShowOverlayElement(FrameworkElement element)
 		{
-			Window window = Application.Current.MainWindow;
-			((MainWindow2)window)?.ShowElement(element);
+			((MainWindow2)Application.Current.MainWindow)?.ShowElement(element);
 			// Showing any overlay page resets the header and search bar to an empty SearchResult.
 			ShowSearchResult(new SearchResult());
 		}
@@ -478,7 +458,7 @@ namespace App.Player {
 			Theme theme;
 			// Clicking cycles the theme by the first letter of the current name: D, then O, then
 			// L, then the default, then D again. An empty name takes the default branch.
-			switch (SettingsManager.Instance.Theme.FirstOrDefault())
+			switch (AppSettings.Instance.Theme.FirstOrDefault())
 			{
 			case 'D':
 				themeSelected = StringResolver.Lookup(-465979120);
@@ -499,14 +479,13 @@ namespace App.Player {
 			}
 			// While the settings page is shown, only its selection changes, and applying is left
 			// to that page.
-			bool flag = ContentFrame.Content is SettingsPage;
-			if (flag)
+			if (ContentFrame.Content is SettingsPage)
 			{
 				((SettingsPage)ContentFrame.Content).ThemeSelectedItem = themeSelected;
 			}
 			else
 			{
-				SettingsManager.Instance.Theme = themeSelected;
+				AppSettings.Instance.Theme = themeSelected;
 				ArcsHost applyingThemeControl = new ArcsHost
 				{
 					contentPanel = { Visibility = Visibility.Collapsed }
@@ -521,7 +500,6 @@ namespace App.Player {
 				});
 				applyingThemeControl.IsArcsActive = false;
 				PopPage();
-				applyingThemeControl = null;
 			}
 			base.InvalidateVisual();
 		}
@@ -529,8 +507,7 @@ namespace App.Player {
 		public static async Task RefreshAccountsAsync(IList<Account> users)
 		{
 			MainWindow2 mainWindow = Application.Current.MainWindow as MainWindow2;
-			bool flag = mainWindow != null;
-			if (flag)
+			if (mainWindow != null)
 			{
 				await mainWindow.LoadAccountsAsync(users);
 			}
@@ -600,19 +577,19 @@ namespace App.Player {
 			Process.Start(StringResolver.Lookup(-465979337));
 		}
 
-		private void CacheClick(object sender, MouseButtonEventArgs e)
+		private void AccountsClick(object sender, MouseButtonEventArgs e)
 		{
-			ShowOverlayElement(new LibraryPage(GetVersionText()));
-			TogglePanelsHue();
+			ShowOverlayElement(new LibraryPage(VersionText));
+			CloseSideMenu();
 			DefaultPageIndicator.Opacity = 0.0;
 			SettingsIndicator.Opacity = 0.0;
 			AccountsIndicator.Opacity = 1.0;
 		}
 
-		private void InfoClick(object sender, MouseButtonEventArgs e)
+		private void SettingsClick(object sender, MouseButtonEventArgs e)
 		{
 			ShowOverlayElement(new SettingsPage());
-			TogglePanelsHue();
+			CloseSideMenu();
 			DefaultPageIndicator.Opacity = 0.0;
 			AccountsIndicator.Opacity = 0.0;
 			SettingsIndicator.Opacity = 1.0;
@@ -621,27 +598,26 @@ namespace App.Player {
 		public void ShowDefaultPage()
 		{
 			ShowOverlayElement(new MainPage(false));
-			TogglePanelsHue();
+			CloseSideMenu();
 			DefaultPageIndicator.Opacity = 1.0;
 			AccountsIndicator.Opacity = 0.0;
 			SettingsIndicator.Opacity = 0.0;
 		}
 
-		private void powerClick(object sender, MouseButtonEventArgs e)
+		private void HomeClick(object sender, MouseButtonEventArgs e)
 		{
 			ShowDefaultPage();
 		}
 
-		private void cacheReleased(object sender, MouseButtonEventArgs e)
+		private void PlayerClick(object sender, MouseButtonEventArgs e)
 		{
 			// The main page is rebuilt only when it is not already the page on display. The
 			// indicator opacity marks the current page.
-			bool flag = DefaultPageIndicator.Opacity < 1.0;
-			if (flag)
+			if (DefaultPageIndicator.Opacity < 1.0)
 			{
 				ShowOverlayElement(new MainPage(false));
 			}
-			TogglePanelsHue();
+			CloseSideMenu();
 			DefaultPageIndicator.Opacity = 1.0;
 			AccountsIndicator.Opacity = 0.0;
 			SettingsIndicator.Opacity = 0.0;
@@ -664,13 +640,13 @@ namespace App.Player {
 		/// Runs on a pool thread. It waits 500 ms, which lets the fade-out start, then clears the
 		/// search text on the UI thread.
 		/// </summary>
-		private void sendData()
+		private void ClearSearchTextAfterFade()
 		{
 			Thread.Sleep(500);
-			UiDispatcher.InvokeWithPriority(ExpandBack2, DispatcherPriority.Send);
+			UiDispatcher.InvokeWithPriority(ClearSearchText, DispatcherPriority.Send);
 		}
 
-		private void ExpandBack2()
+		private void ClearSearchText()
 		{
 			SearchTextBox.Text = StringExtensions.Empty;
 		}
@@ -691,57 +667,15 @@ namespace App.Player {
 		/// </summary>
 		internal sealed class WindowSnapshot
 		{
-			private double width;
+			public double Width { get; set; }
 
-			private double height;
+			public double Height { get; set; }
 
-			private WindowState windowState;
+			public WindowState WindowState { get; set; }
 
-			private double left;
+			public double Left { get; set; }
 
-			private double top;
-
-			public double GetWidth()
-			{
-				return width;
-			}
-
-			public void SetWidth(double value)
-			{
-				width = value;
-			}
-
-			public double GetHeight()
-			{
-				return height;
-			}
-
-			public void SetHeight(double value)
-			{
-				height = value;
-			}
-
-			public WindowState GetWindowState()
-			{
-				return windowState;
-			}
-
-			public void SetWindowState(WindowState value)
-			{
-				windowState = value;
-			}
-
-			public double Left
-			{
-				get { return left; }
-				set { left = value; }
-			}
-
-			public double Top
-			{
-				get { return top; }
-				set { top = value; }
-			}
+			public double Top { get; set; }
 		}
 	}
 }
