@@ -144,7 +144,7 @@ namespace App.Player {
 
 		public static Task<bool> CheckConnectionAsync()
 		{
-			return Task.Run(() => network.IsInternetAvailable());
+			return Task.Run(() => Network.IsInternetAvailable());
 		}
 
 		private void CloseSideMenu()

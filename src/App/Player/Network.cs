@@ -5,7 +5,7 @@ namespace App.Player {
 	/// <summary>
 	/// Tells whether the computer has a network connection.
 	/// </summary>
-	public static class network
+	public static class Network
 	{
 		/// <summary>
 		/// True when any network interface is up and is not a loopback or tunnel interface.
