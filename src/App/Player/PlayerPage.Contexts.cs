@@ -218,7 +218,7 @@ namespace App.Player
           Storyboard animation = storyboard?.Clone();
           animation?.Begin(Page.loadingIndicator);
           // The default token means this lookup cannot be cancelled from the overlay.
-          string sourceName = await DeviceInfo.ResolveAsync(Page.GetDeviceAddress(), default(CancellationToken));
+          string sourceName = await DeviceInfo.ResolveAsync(Page.GetPortalUrl(), default(CancellationToken));
           Page.ShowSourceName(sourceName);
           cancelPage.IsArcsActive = false;
           Page.CloseOverlay();
@@ -323,7 +323,7 @@ namespace App.Player
         // A result that already has entries is reused without signing in again.
         if (Result?.GetEntries() != null && Result.GetEntries().Count > 0)
         {
-          Page.owner.categoryFilter.Visibility = ((!Page.owner.HasCategories()) ? Visibility.Collapsed : Visibility.Visible);
+          Page.owner.categoryFilter.Visibility = ((!Page.owner.IsLogoEnabled()) ? Visibility.Collapsed : Visibility.Visible);
           Page.owner.allEntries.ReplaceAll((List<M3UEntry>)Result.GetEntries(), Page.owner.loadCancellation.Token);
         }
         else
@@ -339,17 +339,17 @@ namespace App.Player
           // address.
           if (Page.owner.sourceType == 'X')
           {
-            Result = await XtreamAuth.LoginAsync(Page.owner.GetServerUrl(), Page.owner.GetUserName(), Page.owner.GetPassword(), Page.owner.GetStreamType(), Page.sourceName, Page.owner.loadCancellation.Token);
+            Result = await XtreamAuth.LoginAsync(Page.owner.GetServerUrl(), Page.owner.GetUserName(), Page.owner.GetPassword(), Page.owner.GetUserAgent(), Page.sourceName, Page.owner.loadCancellation.Token);
           }
           else
           {
-            Result = await DeviceInfo.ConnectAsync(Page.sourceName, Page.owner.GetDeviceAddress(), StringExtensions.Empty, Page.owner.loadCancellation.Token);
+            Result = await DeviceInfo.ConnectAsync(Page.sourceName, Page.owner.GetPortalUrl(), StringExtensions.Empty, Page.owner.loadCancellation.Token);
           }
 
           if (Result?.GetEntries() != null && Result.GetEntries().Count > 0)
           {
             Page.owner.ShowSourceName(Result.GetSourceName());
-            Page.owner.categoryFilter.Visibility = ((!Page.owner.HasCategories()) ? Visibility.Collapsed : Visibility.Visible);
+            Page.owner.categoryFilter.Visibility = ((!Page.owner.IsLogoEnabled()) ? Visibility.Collapsed : Visibility.Visible);
             Page.owner.allEntries.ReplaceAll((List<M3UEntry>)Result.GetEntries(), Page.owner.loadCancellation.Token);
           }
         }

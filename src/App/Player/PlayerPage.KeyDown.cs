@@ -53,7 +53,7 @@ namespace App.Player
 									if (scope.owner.playlistType == 'X')
 									{
 										firstTarget = requestContext;
-										awaiter = ConnectApi.GetCategoryAsync(scope.owner.GetServerUrl(), scope.owner.GetUsername(), scope.owner.GetPassword(), scope.owner.GetStreamFormat(), scope.sourceName, scope.owner.loadCancellation.Token).GetAwaiter();
+										awaiter = ConnectApi.GetCategoryAsync(scope.owner.GetServerUrl(), scope.owner.GetUserName(), scope.owner.GetPassword(), scope.owner.GetUserAgent(), scope.sourceName, scope.owner.loadCancellation.Token).GetAwaiter();
 										num = 0;
 									}
 									else
@@ -260,7 +260,7 @@ namespace App.Player
 			internal void ResetArcs()
 			{
 				arcsHost.IsArcsActive = false;
-				context.Owner.Selection.Page.OnLoadCompleted();
+				context.Owner.Selection.Page.CloseOverlay();
 			}
 		}
 
@@ -792,7 +792,7 @@ namespace App.Player
 			internal void StopPlayback()
 			{
 				arcsHost.IsArcsActive = false;
-				page.OnLoadCompleted();
+				page.CloseOverlay();
 			}
 
 			/// <summary>
@@ -806,7 +806,7 @@ namespace App.Player
 				stopContext.viewHost = this;
 				if (page.playlistType == 'X')
 				{
-					stopContext.categoryData = await ConnectApi.GetSeriesAsync(page.GetServerUrl(), page.GetUsername(), page.GetPassword(), page.GetStreamFormat(), streamId, page.loadCancellation.Token);
+					stopContext.categoryData = await ConnectApi.GetSeriesAsync(page.GetServerUrl(), page.GetUserName(), page.GetPassword(), page.GetUserAgent(), streamId, page.loadCancellation.Token);
 				}
 				else
 				{

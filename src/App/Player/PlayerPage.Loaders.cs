@@ -486,7 +486,7 @@ namespace App.Player
                         {
                             // A load that returned entries brings its categories along.
                             owner.refreshContext.page.ApplyCategories(owner.result.GetCategories());
-                            owner.refreshContext.page.playlistHeader.Visibility = ((!owner.refreshContext.page.IsPlaylistHeaderVisible()) ? Visibility.Collapsed : Visibility.Visible);
+                            owner.refreshContext.page.playlistHeader.Visibility = ((!owner.refreshContext.page.IsLogoEnabled()) ? Visibility.Collapsed : Visibility.Visible);
                             owner.refreshContext.page.playlistEntries.ReplaceAll(owner.result.GetEntries(), owner.refreshContext.page.loadCancellation.Token);
                         }
                         else
@@ -507,13 +507,13 @@ namespace App.Player
                                 if (owner.refreshContext.categoryKey == StringResolver.Lookup(-465980557))
                                 {
                                     allTarget = owner;
-                                    awaiter = PlayEntryResolver.LoadAllAsync(owner.refreshContext.categoryKey, owner.refreshContext.page.GetSourceUrl(), StringExtensions.Empty, owner.refreshContext.page.loadCancellation.Token).GetAwaiter();
+                                    awaiter = PlayEntryResolver.LoadAllAsync(owner.refreshContext.categoryKey, owner.refreshContext.page.GetPortalUrl(), StringExtensions.Empty, owner.refreshContext.page.loadCancellation.Token).GetAwaiter();
                                     fetch = 0;
                                 }
                                 else
                                 {
                                     categoryTarget = owner;
-                                    awaiter = PlayEntryResolver.LoadCategoryAsync(owner.refreshContext.categoryKey, owner.refreshContext.page.GetSourceUrl(), StringExtensions.Empty, owner.refreshContext.page.loadCancellation.Token).GetAwaiter();
+                                    awaiter = PlayEntryResolver.LoadCategoryAsync(owner.refreshContext.categoryKey, owner.refreshContext.page.GetPortalUrl(), StringExtensions.Empty, owner.refreshContext.page.loadCancellation.Token).GetAwaiter();
                                     fetch = 1;
                                 }
                                 if (!awaiter.IsCompleted)
@@ -545,7 +545,7 @@ namespace App.Player
                         if (fetch != -1 && owner.result.GetEntries() != null && owner.result.GetEntries().Count > 0)
                         {
                             owner.refreshContext.page.ApplyCategories(owner.result.GetCategories());
-                            owner.refreshContext.page.playlistHeader.Visibility = ((!owner.refreshContext.page.IsPlaylistHeaderVisible()) ? Visibility.Collapsed : Visibility.Visible);
+                            owner.refreshContext.page.playlistHeader.Visibility = ((!owner.refreshContext.page.IsLogoEnabled()) ? Visibility.Collapsed : Visibility.Visible);
                             owner.refreshContext.page.playlistEntries.ReplaceAll(owner.result.GetEntries(), owner.refreshContext.page.loadCancellation.Token);
                         }
                         // Reached whether or not anything was loaded, so the overlay always closes

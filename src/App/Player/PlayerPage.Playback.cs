@@ -525,7 +525,7 @@ namespace App.Player
 					this.viewHost.page.playlistItems.ReplaceAll((List<M3UEntry>)this.categoryData.GetEntries(), this.viewHost.page.loadCancellation.Token);
 				}
 				this.viewHost.arcsHost.IsArcsActive = false;
-				this.viewHost.page.RefreshPlaylistView();
+				this.viewHost.page.CloseOverlay();
 				// The video size is recalculated only while the playlist panel is hidden.
 				if (this.viewHost.page.playlistPanel.Visibility != Visibility.Visible)
 				{

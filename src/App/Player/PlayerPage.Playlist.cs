@@ -33,19 +33,10 @@ namespace App.Player
         private ArcsHost closingOverlay;
 
         /// <summary>
-        /// The logo columns and the logo pass after a load follow the logo setting.
-        /// </summary>
-        private bool HasCategories() => IsLogoEnabled();
-
-        private bool IsPlaylistHeaderVisible() => IsLogoEnabled();
-
-        /// <summary>
         /// The logos of a list that was just loaded are fetched when logos are shown and the load's
         /// connect token is still live.
         /// </summary>
         private bool IsConnectPending() => IsLogoEnabled() && connectCancellation != null && !connectCancellation.IsCancellationRequested;
-
-        private bool ShouldAutoConnect() => IsConnectPending();
 
         /// <summary>
         /// The address of an Xtream account's details; empty for any other source, so the cached
@@ -66,8 +57,6 @@ namespace App.Player
             overlays.Add(overlay);
             MainWindow2.NavigateToPage(overlay);
         }
-
-        private void ShowPage(ArcsHost overlay) => ShowOverlay(overlay);
 
         /// <summary>
         /// Closes the loading page on top once it has stopped; a stopped page under a running one
@@ -91,15 +80,6 @@ namespace App.Player
                 MainWindow2.PopPage();
             }
         }
-
-        private void ClosePage() => CloseOverlay();
-
-        private void OnLoadCompleted() => CloseOverlay();
-
-        /// <summary>
-        /// Closes the loading page once the episodes are in their list.
-        /// </summary>
-        private void RefreshPlaylistView() => CloseOverlay();
 
         /// <summary>
         /// Fills the category box and the series list from a load's categories: Xtream categories

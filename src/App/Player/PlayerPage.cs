@@ -279,29 +279,19 @@ namespace App.Player
 
 		private string GetUserName() => this.account?.Username;
 
-		private string GetUsername() => this.GetUserName();
-
 		private string GetPassword() => this.account?.Password;
 
 		private string GetMacAddress() => this.account?.Mac;
-
-		private string GetDeviceAddress() => this.GetPortalUrl();
 
 		/// <summary>
 		/// The portal address, set only for an account with a MAC address; empty means no portal.
 		/// </summary>
 		private string GetPortalUrl() => this.account != null && this.account.Mac.Any() ? this.account.Address : StringExtensions.Empty;
 
-		private string GetSourceUrl() => this.GetPortalUrl();
-
 		/// <summary>
 		/// The agent sent with the Xtream requests: the player's user agent from the settings.
 		/// </summary>
 		private string GetUserAgent() => MainWindow2.AppSettings.Instance.PlayerUserAgent;
-
-		private string GetStreamFormat() => this.GetUserAgent();
-
-		private string GetStreamType() => this.GetUserAgent();
 
 		private string GetToken() => this.token;
 
@@ -335,6 +325,10 @@ namespace App.Player
 
 		private bool IsClosing() => this.closing;
 
+		/// <summary>
+		/// The logo columns, the category box, the list header and the logo pass after a load follow
+		/// the logo setting.
+		/// </summary>
 		private bool IsLogoEnabled() => MainWindow2.AppSettings.Instance.IsLogo;
 
 		/// <summary>

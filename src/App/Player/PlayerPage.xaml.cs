@@ -179,7 +179,7 @@ namespace App.Player
                     loadCancellation = new CancellationTokenSource();
                     context.loadingPage = new ArcsHost();
                     context.loadingPage.CancelClick += new System.Windows.RoutedEventHandler(context.OnCancelClick);
-                    ShowPage(context.loadingPage);
+                    ShowOverlay(context.loadingPage);
                     // Existing entries are cleared before the background load starts, so the
                     // results are not appended to the previous playlist.
                     playlistEntries.Clear();
@@ -608,7 +608,7 @@ namespace App.Player
             internal void FinishCancel()
             {
                 loadingPage.IsArcsActive = false;
-                page.ClosePage();
+                page.CloseOverlay();
             }
 
             /// <summary>
@@ -655,7 +655,7 @@ namespace App.Player
                 }
                 // When auto-connect is not wanted, the pending connect token is cancelled and
                 // cleared so the connect cannot start later.
-                if (page.ShouldAutoConnect())
+                if (page.IsConnectPending())
                 {
                     await page.ConnectAsync(ConnectMode.Default, page.connectCancellation.Token);
                 }
