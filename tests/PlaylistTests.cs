@@ -15,7 +15,7 @@ namespace App.Tests {
       string path = Path.Combine( TestProfile.Use(), "list.m3u8" );
       File.WriteAllText( path, "#EXTM3U\n\n#EXTINF:-1 tvg-id=\"news.uk\" tvg-logo=\"http://logo/n.png\" group-title=\"News, World\",News One\nhttp://host/news.ts\n# a comment\n#EXTINF:125.5,Clip\r\nhttp://host/clip.mp4\r\n" );
 
-      var entries = (List<M3UEntry>) await PlaylistLoader.LoadFileAsync( path, CancellationToken.None );
+      var entries = (List<M3UEntry>) await PlaylistLoader.LoadFromFileAsync( path, CancellationToken.None );
 
       Assert.Equal( 2, entries.Count );
       M3UEntry news = entries[0];
@@ -29,7 +29,7 @@ namespace App.Tests {
       string path = Path.Combine( TestProfile.Use(), "cancelled.m3u" );
       File.WriteAllText( path, "http://host/a\n" );
 
-      await Assert.ThrowsAnyAsync<OperationCanceledException>( () => PlaylistLoader.LoadFileAsync( path, new CancellationToken( true ) ) );
+      await Assert.ThrowsAnyAsync<OperationCanceledException>( () => PlaylistLoader.LoadFromFileAsync( path, new CancellationToken( true ) ) );
 
       using( File.Open( path, FileMode.Open, FileAccess.ReadWrite, FileShare.None ) ) { }
     }

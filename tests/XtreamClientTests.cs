@@ -12,7 +12,7 @@ namespace App.Tests {
     public async Task AccountListsCategoriesAndStreamsOfAllOrOneCategory() {
       using var server = new TestServer();
 
-      CategoryData all = await XtreamAuth.LoadAsync( server.BaseUrl, server.User, server.Password, null, null, CancellationToken.None );
+      CategoryData all = await ConnectApi.GetCategoryAsync( server.BaseUrl, server.User, server.Password, null, null, CancellationToken.None );
       CategoryData allByKey = await ConnectApi.GetCategoryAsync( server.BaseUrl, server.User, server.Password, null, StringResolver.Lookup( -465980557 ), CancellationToken.None );
       CategoryData news = await ConnectApi.GetCategoryAsync( server.BaseUrl, server.User, server.Password, null, "1", CancellationToken.None );
 

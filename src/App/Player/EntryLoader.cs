@@ -20,8 +20,6 @@ namespace App.Player
             return typed != null && typed == pin ? StatusCode.Success : StatusCode.Failure;
         }
 
-        public static Task<StatusCode> VerifyPinAsync(string pin, PlayerPage page) => CheckPinAsync(pin, page);
-
         /// <summary>
         /// Shows a modal prompt with one input over the page's window; hidden masks the typing.
         /// The task ends with the typed text on OK, or null on Cancel or when the prompt is closed.

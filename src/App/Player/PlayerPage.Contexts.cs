@@ -57,11 +57,11 @@ namespace App.Player
         // Index 1 loads Label as a local file. Any other index treats it as a web address.
         if (Owner.Selection.Index == 1)
         {
-          items = await PlaylistLoader.LoadFileAsync(Owner.Selection.Label, Owner.Selection.Page.loadCancellation.Token);
+          items = await PlaylistLoader.LoadFromFileAsync(Owner.Selection.Label, Owner.Selection.Page.loadCancellation.Token);
         }
         else
         {
-          items = await PlaylistLoader.LoadUrlAsync(Owner.Selection.Label, Owner.Selection.Page.loadCancellation.Token);
+          items = await PlaylistLoader.LoadFromUrlAsync(Owner.Selection.Label, Owner.Selection.Page.loadCancellation.Token);
         }
 
         closure.items = items;
@@ -151,7 +151,7 @@ namespace App.Player
           Strings.Lookup(-465980643)
         }, StringComparison.OrdinalIgnoreCase) != -1))
         {
-          StatusCode status = await EntryLoader.VerifyPinAsync(pin, Page);
+          StatusCode status = await EntryLoader.CheckPinAsync(pin, Page);
           if (status != StatusCode.Success)
           {
             Page.statusText.Text = StringExtensions.Empty;
@@ -218,7 +218,7 @@ namespace App.Player
           Storyboard animation = storyboard?.Clone();
           animation?.Begin(Page.loadingIndicator);
           // The default token means this lookup cannot be cancelled from the overlay.
-          string sourceName = await DeviceInfo.ResolveAsync(Page.GetPortalUrl(), default(CancellationToken));
+          string sourceName = await PlayEntryResolver.ResolveHostAsync(Page.GetPortalUrl(), default(CancellationToken));
           Page.ShowSourceName(sourceName);
           cancelPage.IsArcsActive = false;
           Page.CloseOverlay();
@@ -296,7 +296,7 @@ namespace App.Player
       {
         PlayerPage.EntryListAdder adder = new PlayerPage.EntryListAdder();
         adder.host = this;
-        adder.items = await PlaylistLoader.LoadFileAsync(matcher.key, matcher.page.loadCancellation.Token);
+        adder.items = await PlaylistLoader.LoadFromFileAsync(matcher.key, matcher.page.loadCancellation.Token);
         if (adder.items != null && adder.items.Count > 0)
         {
           await UiDispatcher.InvokeAsync(new Action(adder.AddEntriesAndHideLoader));
@@ -339,11 +339,11 @@ namespace App.Player
           // address.
           if (Page.owner.sourceType == 'X')
           {
-            Result = await XtreamAuth.LoginAsync(Page.owner.GetServerUrl(), Page.owner.GetUserName(), Page.owner.GetPassword(), Page.owner.GetUserAgent(), Page.sourceName, Page.owner.loadCancellation.Token);
+            Result = await ConnectApi.GetCategoryAsync(Page.owner.GetServerUrl(), Page.owner.GetUserName(), Page.owner.GetPassword(), Page.owner.GetUserAgent(), Page.sourceName, Page.owner.loadCancellation.Token);
           }
           else
           {
-            Result = await DeviceInfo.ConnectAsync(Page.sourceName, Page.owner.GetPortalUrl(), StringExtensions.Empty, Page.owner.loadCancellation.Token);
+            Result = await PlayEntryResolver.GetCategoryAsync(Page.sourceName, Page.owner.GetPortalUrl(), StringExtensions.Empty, Page.owner.loadCancellation.Token);
           }
 
           if (Result?.GetEntries() != null && Result.GetEntries().Count > 0)

@@ -507,13 +507,13 @@ namespace App.Player
                                 if (owner.refreshContext.categoryKey == StringResolver.Lookup(-465980557))
                                 {
                                     allTarget = owner;
-                                    awaiter = PlayEntryResolver.LoadAllAsync(owner.refreshContext.categoryKey, owner.refreshContext.page.GetPortalUrl(), StringExtensions.Empty, owner.refreshContext.page.loadCancellation.Token).GetAwaiter();
+                                    awaiter = PlayEntryResolver.GetCategoryAsync(null, owner.refreshContext.page.GetPortalUrl(), StringExtensions.Empty, owner.refreshContext.page.loadCancellation.Token).GetAwaiter();
                                     fetch = 0;
                                 }
                                 else
                                 {
                                     categoryTarget = owner;
-                                    awaiter = PlayEntryResolver.LoadCategoryAsync(owner.refreshContext.categoryKey, owner.refreshContext.page.GetPortalUrl(), StringExtensions.Empty, owner.refreshContext.page.loadCancellation.Token).GetAwaiter();
+                                    awaiter = PlayEntryResolver.GetCategoryAsync(owner.refreshContext.categoryKey, owner.refreshContext.page.GetPortalUrl(), StringExtensions.Empty, owner.refreshContext.page.loadCancellation.Token).GetAwaiter();
                                     fetch = 1;
                                 }
                                 if (!awaiter.IsCompleted)
@@ -696,7 +696,7 @@ namespace App.Player
                                 target = saveContext;
                                 // This call uses the page's current loadCancellation, so a later
                                 // load that replaces that source does not cancel this one.
-                                listAwaiter = PlaylistLoader.LoadAsync(owner.loadContext.key, owner.loadContext.owner.loadCancellation.Token).GetAwaiter();
+                                listAwaiter = PlaylistLoader.LoadFromFileAsync(owner.loadContext.key, owner.loadContext.owner.loadCancellation.Token).GetAwaiter();
                                 if (!listAwaiter.IsCompleted)
                                 {
                                     state = (currentState = 0);

@@ -625,22 +625,22 @@ namespace App.Player
                 {
                     if (page.playlistType == 'X')
                     {
-                        resultContext.result = await XtreamAuth.LoadAsync(page.GetServerUrl(), page.GetUserName(), page.GetPassword(), page.GetUserAgent(), null, page.loadCancellation.Token);
+                        resultContext.result = await ConnectApi.GetCategoryAsync(page.GetServerUrl(), page.GetUserName(), page.GetPassword(), page.GetUserAgent(), null, page.loadCancellation.Token);
                     }
                     else
                     {
-                        resultContext.result = await DeviceInfo.LoadAllAsync(categoryKey, page.GetPortalUrl(), page.GetMacAddress(), page.loadCancellation.Token);
+                        resultContext.result = await PlayEntryResolver.GetCategoryAsync(null, page.GetPortalUrl(), page.GetMacAddress(), page.loadCancellation.Token);
                     }
                 }
                 else
                 {
                     if (page.playlistType == 'X')
                     {
-                        resultContext.result = await XtreamAuth.LoadAsync(page.GetServerUrl(), page.GetUserName(), page.GetPassword(), page.GetUserAgent(), categoryKey, page.loadCancellation.Token);
+                        resultContext.result = await ConnectApi.GetCategoryAsync(page.GetServerUrl(), page.GetUserName(), page.GetPassword(), page.GetUserAgent(), categoryKey, page.loadCancellation.Token);
                     }
                     else
                     {
-                        resultContext.result = await DeviceInfo.LoadAsync(categoryKey, page.GetPortalUrl(), page.GetMacAddress(), page.loadCancellation.Token);
+                        resultContext.result = await PlayEntryResolver.GetCategoryAsync(categoryKey, page.GetPortalUrl(), page.GetMacAddress(), page.loadCancellation.Token);
                     }
                 }
 
