@@ -138,17 +138,17 @@ namespace App.Player
         // An empty name gets the default name, which also makes the PIN check below apply.
         if (context.categoryKey.IsNullOrEmpty())
         {
-          context.categoryKey = Strings.Lookup(-465980557);
+          context.categoryKey = StringResolver.Lookup(-465980557);
         }
 
         string pin = MainWindow2.AppSettings.Instance.Pin;
         // A PIN is asked for only when one is set, and either the name is the default one or the
         // address contains one of two markers, ignoring case. Any status other than Success ends
         // the load before the overlay opens and before the current list is cleared.
-        if (pin.Any() && (context.categoryKey == Strings.Lookup(-465980557) || PlaylistUrl.IndexOfAnyArray(new string[2]
+        if (pin.Any() && (context.categoryKey == StringResolver.Lookup(-465980557) || PlaylistUrl.IndexOfAnyArray(new string[2]
         {
-          Strings.Lookup(-465980665),
-          Strings.Lookup(-465980643)
+          StringResolver.Lookup(-465980665),
+          StringResolver.Lookup(-465980643)
         }, StringComparison.OrdinalIgnoreCase) != -1))
         {
           StatusCode status = await EntryLoader.CheckPinAsync(pin, Page);
@@ -161,7 +161,7 @@ namespace App.Player
 
         if (!PlaylistUrl.IsNullOrEmpty())
         {
-          Page.NotificationMessage = Strings.Lookup(-465980695) + PlaylistUrl;
+          Page.NotificationMessage = StringResolver.Lookup(-465980695) + PlaylistUrl;
         }
 
         // The earlier load is cancelled so its token stops any work it still has running. A new
@@ -212,7 +212,7 @@ namespace App.Player
             contentPanel = { Visibility = Visibility.Collapsed }
           };
           Page.ShowOverlay(cancelPage);
-          Storyboard storyboard = Page.FindResource(Strings.Lookup(-465978501)) as Storyboard;
+          Storyboard storyboard = Page.FindResource(StringResolver.Lookup(-465978501)) as Storyboard;
           // The animation runs on a copy of the resource. If the resource is missing, the
           // animation is skipped and loading goes on.
           Storyboard animation = storyboard?.Clone();
@@ -314,7 +314,7 @@ namespace App.Player
 
     private sealed class ConnectRequestContext
     {
-      public ConnectResult Result;
+      public CategoryData Result;
 
       public PlayerPage.ConnectionScope Page;
 
@@ -324,7 +324,7 @@ namespace App.Player
         if (Result?.GetEntries() != null && Result.GetEntries().Count > 0)
         {
           Page.owner.categoryFilter.Visibility = ((!Page.owner.IsLogoEnabled()) ? Visibility.Collapsed : Visibility.Visible);
-          Page.owner.allEntries.ReplaceAll((List<M3UEntry>)Result.GetEntries(), Page.owner.loadCancellation.Token);
+          Page.owner.allEntries.ReplaceAll(Result.GetEntries(), Page.owner.loadCancellation.Token);
         }
         else
         {
@@ -350,7 +350,7 @@ namespace App.Player
           {
             Page.owner.ShowSourceName(Result.GetSourceName());
             Page.owner.categoryFilter.Visibility = ((!Page.owner.IsLogoEnabled()) ? Visibility.Collapsed : Visibility.Visible);
-            Page.owner.allEntries.ReplaceAll((List<M3UEntry>)Result.GetEntries(), Page.owner.loadCancellation.Token);
+            Page.owner.allEntries.ReplaceAll(Result.GetEntries(), Page.owner.loadCancellation.Token);
           }
         }
 
@@ -411,7 +411,7 @@ namespace App.Player
       internal void ShowError()
       {
         // The message shows the exception's type name followed by its message.
-        Page.NotificationMessage = string.Format(Strings.Lookup(-465980629), Error.GetType(), Error.Message);
+        Page.NotificationMessage = string.Format(StringResolver.Lookup(-465980629), Error.GetType(), Error.Message);
       }
     }
 

@@ -414,7 +414,7 @@ namespace App.Player
 								// when it is not.
 								if (libmpv.Extensions.StringExtensions.Any(page.GetAccountUrl()))
 								{
-									awaiter = PlayEntryResolver.GetUserInfoAsync(page.GetAccountUrl()).GetAwaiter();
+									awaiter = PlaylistLoader.GetUserInfoAsync(page.GetAccountUrl(), default).GetAwaiter();
 									if (!awaiter.IsCompleted)
 									{
 										state = 0;

@@ -522,7 +522,7 @@ namespace App.Player
 				{
 					// The logo column follows the logo setting before entries are added.
 					this.viewHost.page.logoColumn.Visibility = !this.viewHost.page.IsLogoEnabled() ? Visibility.Collapsed : Visibility.Visible;
-					this.viewHost.page.playlistItems.ReplaceAll((List<M3UEntry>)this.categoryData.GetEntries(), this.viewHost.page.loadCancellation.Token);
+					this.viewHost.page.playlistItems.ReplaceAll(this.categoryData.GetEntries(), this.viewHost.page.loadCancellation.Token);
 				}
 				this.viewHost.arcsHost.IsArcsActive = false;
 				this.viewHost.page.CloseOverlay();

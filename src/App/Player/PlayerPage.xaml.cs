@@ -195,7 +195,7 @@ namespace App.Player
                         // remains.
                         mpvPlayer.RemoveSubtitle();
                         mpvPlayer.AddSubtitle(context.matcher.key);
-                        NotificationMessage = Strings.Lookup(-465980597) + context.matcher.key.SafeFileName();
+                        NotificationMessage = StringResolver.Lookup(-465980597) + context.matcher.key.SafeFileName();
                     }
                     return;
                 default:
@@ -370,7 +370,7 @@ namespace App.Player
 
         private void ShowBuffering()
         {
-            NotificationMessage = Strings.Lookup(-465974523);
+            NotificationMessage = StringResolver.Lookup(-465974523);
         }
 
         private void RestartStream()
@@ -405,7 +405,7 @@ namespace App.Player
         {
             DurationPlayer = mpvPlayer.Duration;
             PositionPlayer = mpvPlayer.Position;
-            CurrentTime = FormatTimeHelper.ConvertSecToTime(PositionPlayer) + Strings.Lookup(-465992392) + FormatTimeHelper.ConvertSecToTime(DurationPlayer);
+            CurrentTime = FormatTimeHelper.ConvertSecToTime(PositionPlayer) + StringResolver.Lookup(-465992392) + FormatTimeHelper.ConvertSecToTime(DurationPlayer);
         }
 
         /// <summary>
@@ -417,7 +417,7 @@ namespace App.Player
             if (!ToggleIsPlaying)
             {
                 ToggleIsPlaying = true;
-                NotificationMessage = Strings.Lookup(-465974541);
+                NotificationMessage = StringResolver.Lookup(-465974541);
             }
         }
 
@@ -426,7 +426,7 @@ namespace App.Player
             if (ToggleIsPlaying)
             {
                 ToggleIsPlaying = false;
-                NotificationMessage = Strings.Lookup(-465974565);
+                NotificationMessage = StringResolver.Lookup(-465974565);
             }
         }
 
@@ -468,14 +468,14 @@ namespace App.Player
             // created and saved in the settings before it is used.
             if (string.IsNullOrEmpty(MainWindow2.AppSettings.Instance.RecordingLocation))
             {
-                MainWindow2.AppSettings.Instance.RecordingLocation = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Strings.Lookup(-465992302), Strings.Lookup(-465992547));
+                MainWindow2.AppSettings.Instance.RecordingLocation = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), StringResolver.Lookup(-465992302), StringResolver.Lookup(-465992547));
             }
 
             recordMenuItem.IsChecked = true;
 
             mpvPlayer.StartRecording(PathExtensions.CreateTimestampedFilePath(MainWindow2.AppSettings.Instance.RecordingLocation, "_rec_", ".dat"));
 
-            NotificationMessage = Strings.Lookup(-465974596);
+            NotificationMessage = StringResolver.Lookup(-465974596);
             recordIcon.Fill = (System.Windows.Media.Brush)this.FindResource("rec-active-icon");
             recordIndicator.IsActive = true;
             // The scheduled end is shown only while the recording dialog has an end set and it is
@@ -621,7 +621,7 @@ namespace App.Player
             {
                 var resultContext = new PlaylistRefresher();
                 resultContext.refreshContext = this;
-                if (categoryKey == Strings.Lookup(-465980557))
+                if (categoryKey == StringResolver.Lookup(-465980557))
                 {
                     if (page.playlistType == 'X')
                     {
