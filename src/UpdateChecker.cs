@@ -30,12 +30,12 @@ public sealed class UpdateChecker
                 var ver = JsonParser.FromJson<Dictionary<string, string>>(json);
                 // Parse throws if the key is absent or the text is no date, which the outer catch
                 // absorbs.
-                DateTime updtVer = DateTime.Parse(ver[StringResolver.Lookup(-465991009)]);
-                DateTime nowDate = GetBuildDate();
+                DateTime publishedDate = DateTime.Parse(ver[StringResolver.Lookup(-465991009)]);
+                DateTime buildDate = GetBuildDate();
 
                 // An update is offered only when the published date is strictly later than the
                 // build date; equal dates do nothing.
-                if (nowDate < updtVer)
+                if (buildDate < publishedDate)
                     await UiDispatcher.Invoke<Task>(async () =>
                     {
                         UpdateResult result = await QuestionBox.AskAsync(null,

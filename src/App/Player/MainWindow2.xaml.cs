@@ -121,12 +121,12 @@ namespace App.Player {
 			Thread.Sleep(200);
 		}
 
-		private void ChangePageAnimation(string storyBoard, FrameworkElement frm)
+		private void ChangePageAnimation(string storyBoard, FrameworkElement element)
 		{
 			Storyboard storyboard = FindResource(storyBoard) as Storyboard;
 			if (storyboard != null)
 			{
-				storyboard.Begin(frm);
+				storyboard.Begin(element);
 			}
 		}
 

@@ -45,11 +45,11 @@ namespace App.Player
         /// Loads only the list that matches the mode, at most 4 entries at a time. A null or empty
         /// list, or a mode with no case, loads nothing.
         /// </summary>
-        private async Task ConnectAsync(ConnectMode mediaRendererPlayer = default, CancellationToken cancellationToken = default)
+        private async Task ConnectAsync(ConnectMode mode = default, CancellationToken cancellationToken = default)
         {
             try
             {
-                switch (mediaRendererPlayer)
+                switch (mode)
                 {
                     case ConnectMode.Default:
                         // Send is the highest dispatcher priority, so this runs ahead of other

@@ -360,9 +360,9 @@ namespace App.Player
             };
             if (dialog.ShowDialog(Application.Current.MainWindow).Value)
             {
-                string str2 = dialog.SelectedPath;
-                this.RecLocation = str2;
-                MainWindow2.AppSettings.Instance.RecordingLocation = str2;
+                string path = dialog.SelectedPath;
+                this.RecLocation = path;
+                MainWindow2.AppSettings.Instance.RecordingLocation = path;
             }
         }
 
@@ -393,9 +393,9 @@ namespace App.Player
             };
             if (dialog.ShowDialog(Application.Current.MainWindow).Value)
             {
-                string str2 = dialog.SelectedPath;
-                this.PicturesLocation = str2;
-                MainWindow2.AppSettings.Instance.SnapshotsLocation = str2;
+                string path = dialog.SelectedPath;
+                this.PicturesLocation = path;
+                MainWindow2.AppSettings.Instance.SnapshotsLocation = path;
             }
         }
 
