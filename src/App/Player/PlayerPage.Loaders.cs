@@ -389,7 +389,7 @@ namespace App.Player
             }
         }
 
-        private sealed class CategoryItemBuilder3
+        private sealed class MagCategoryItemBuilder
         {
             public MagCategory category;
 
@@ -854,17 +854,6 @@ namespace App.Player
                     return ((string)item.Content).EqualsFast(name);
                 }
                 return false;
-            }
-        }
-
-        private sealed class ValueMatcher2
-        {
-            public string expected;
-
-            internal bool Matches(string value)
-            {
-                // This is an ordinal comparison, so two null values count as a match.
-                return value == expected;
             }
         }
 

@@ -477,25 +477,6 @@ namespace App.Player
 			public string Text;
 		}
 
-		private sealed class CategoryItemBuilder2
-		{
-			public MagCategory category;
-
-			public PlayerPage page;
-
-			internal void BuildCategoryItem()
-			{
-				ComboBoxItem comboBoxItem = new ComboBoxItem
-				{
-					Content = this.category.title,
-					Tag = this.category.id,
-					Focusable = true
-				};
-				comboBoxItem.PreviewMouseDown += this.page.OnCategoryItemMouseDown;
-				this.page.categoryComboBox.Items.Add(comboBoxItem);
-			}
-		}
-
 		private sealed class EntryListAdder
 		{
 			public IList items;

@@ -101,7 +101,7 @@ namespace App.Player
 
         private void AddXtreamCategory(XtreamCategory category)
         {
-            CategoryItemBuilder builder = new CategoryItemBuilder();
+            XtreamCategoryItemBuilder builder = new XtreamCategoryItemBuilder();
             builder.category = category;
             builder.page = this;
             builder.AddCategoryItem();
@@ -117,10 +117,10 @@ namespace App.Player
 
         private void AddMagCategory(MagCategory category)
         {
-            CategoryItemBuilder2 builder = new CategoryItemBuilder2();
+            MagCategoryItemBuilder builder = new MagCategoryItemBuilder();
             builder.category = category;
-            builder.page = this;
-            builder.BuildCategoryItem();
+            builder.owner = this;
+            builder.BuildItem();
         }
 
         /// <summary>

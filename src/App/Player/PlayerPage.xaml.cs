@@ -536,7 +536,7 @@ namespace App.Player
             }
         }
 
-        private sealed class CategoryItemBuilder
+        private sealed class XtreamCategoryItemBuilder
         {
             public belreren.M3U.Xtream.Entities.XtreamCategory category;
             public PlayerPage page;
