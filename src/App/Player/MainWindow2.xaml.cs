@@ -178,12 +178,11 @@ namespace App.Player {
 			if (searchOpen)
 			{
 				ChangePageAnimation(StringResolver.Lookup(-465979287), SearchPanel);
-				Storyboard storyboard = (Storyboard)FindResource(StringResolver.Lookup(-465979080));
 				// A clone is started so that the Completed handler attaches to a fresh storyboard
 				// and not to the shared resource. Otherwise each click would add another handler.
-				Storyboard storyboard2 = storyboard.Clone();
-				storyboard2.Completed += StoryBoardOnCompleted;
-				storyboard2.Begin(SearchResultsPanel);
+				Storyboard clone = ((Storyboard)FindResource(StringResolver.Lookup(-465979080))).Clone();
+				clone.Completed += StoryBoardOnCompleted;
+				clone.Begin(SearchResultsPanel);
 				searchOpen = false;
 			}
 			else
@@ -354,10 +353,9 @@ namespace App.Player {
 		private void ApplySearchResult(SearchResult result)
 		{
 			ChangePageAnimation(StringResolver.Lookup(-465979287), SearchPanel);
-			Storyboard storyboard = (Storyboard)FindResource(StringResolver.Lookup(-465979080));
-			Storyboard storyboard2 = storyboard.Clone();
-			storyboard2.Completed += StoryBoardExpandOnCompleted;
-			storyboard2.Begin(SearchResultsPanel);
+			Storyboard clone = ((Storyboard)FindResource(StringResolver.Lookup(-465979080))).Clone();
+			clone.Completed += StoryBoardExpandOnCompleted;
+			clone.Begin(SearchResultsPanel);
 			searchOpen = false;
 			HeaderText.Text = result.HeaderText;
 			// The previous result's handler is removed before a new one is added, so handlers from
@@ -392,16 +390,15 @@ namespace App.Player {
 
 		private void ShowElement(FrameworkElement element)
 		{
-			Storyboard storyboard = (Storyboard)FindResource(StringResolver.Lookup(-465979080));
-			Storyboard storyboard2 = storyboard.Clone();
+			Storyboard clone = ((Storyboard)FindResource(StringResolver.Lookup(-465979080))).Clone();
 			// The content is swapped only once the fade-out has finished, then the new element
 			// fades in.
-			storyboard2.Completed += delegate
+			clone.Completed += delegate
 			{
 				ContentFrame.Content = element;
 				ChangePageAnimation(StringResolver.Lookup(-465979047), ContentFrame);
 			};
-			storyboard2.Begin(ContentFrame);
+			clone.Begin(ContentFrame);
 		}
 
 		private void PushPage(Page page)
@@ -434,16 +431,16 @@ namespace App.Player {
 			Storyboard storyboard = FindResource(StringResolver.Lookup(-465979080)) as Storyboard;
 			if (element != null && storyboard != null)
 			{
-				Storyboard storyboard2 = storyboard.Clone();
-				Storyboard storyboard3 = (Storyboard)FindResource(StringResolver.Lookup(-465979346));
-				storyboard3.Begin();
+				Storyboard clone = storyboard.Clone();
+				Storyboard popEffect = (Storyboard)FindResource(StringResolver.Lookup(-465979346));
+				popEffect.Begin();
 				// The page stays in PageStack until its fade-out completes, so Children.Count does
 				// not drop right after this call.
-				storyboard2.Completed += delegate
+				clone.Completed += delegate
 				{
 					RemovePage(element);
 				};
-				storyboard2.Begin(element);
+				clone.Begin(element);
 			}
 		}
 

@@ -102,16 +102,15 @@ namespace App.Player
                 if (controlsBar.Opacity > 0.0)
                 {
                     videoView.VideoCursor = this.hiddenCursor;
-                    var storyboard = (System.Windows.Media.Animation.Storyboard)this.FindResource("HideControlsAnimation");
                     // A clone is started so the shared resource storyboard is not modified when
                     // the Completed handler is attached. A new clone is made on each hide. The
                     // handler is attached before Begin, since each Begin's clocks copy the
                     // handlers the storyboard has at that moment.
-                    var storyboard2 = storyboard.Clone();
-                    storyboard2.Completed += new System.EventHandler(OnHideStoryboardCompleted);
-                    storyboard2.Begin(topBar);
-                    storyboard2.Begin(controlsBar);
-                    storyboard2.Begin(sideBorder);
+                    var clone = ((System.Windows.Media.Animation.Storyboard)this.FindResource("HideControlsAnimation")).Clone();
+                    clone.Completed += new System.EventHandler(OnHideStoryboardCompleted);
+                    clone.Begin(topBar);
+                    clone.Begin(controlsBar);
+                    clone.Begin(sideBorder);
                     // Slides the side panel 60 pixels off the right edge over 300 ms, in step with
                     // the fade. It is collapsed when the storyboard completes.
                     var doubleAnimation = new System.Windows.Media.Animation.ThicknessAnimation(new System.Windows.Thickness(0.0, 0.0, -60.0, 0.0), new System.TimeSpan(0, 0, 0, 0, 300));
@@ -125,21 +124,19 @@ namespace App.Player
                 if (controlsBar.Opacity < 1.0)
                 {
                     videoView.VideoCursor = System.Windows.Forms.Cursors.Arrow;
-                    var storyboard = (System.Windows.Media.Animation.Storyboard)this.FindResource("ShowControlsAnimation");
-                    var storyboard2 = storyboard.Clone();
-                    storyboard2.Begin(topBar);
-                    storyboard2.Begin(controlsBar);
+                    var clone = ((System.Windows.Media.Animation.Storyboard)this.FindResource("ShowControlsAnimation")).Clone();
+                    clone.Begin(topBar);
+                    clone.Begin(controlsBar);
                     // The side panel is brought back only while the playlist is not visible, since
                     // the playlist takes its place.
                     if (playlistPanel.Visibility != System.Windows.Visibility.Visible)
                     {
-                        var storyboard3 = (System.Windows.Media.Animation.Storyboard)this.FindResource("ShowPlaylistAnimation");
-                        var storyboard4 = storyboard3.Clone();
+                        var playlistClone = ((System.Windows.Media.Animation.Storyboard)this.FindResource("ShowPlaylistAnimation")).Clone();
                         // Visibility must be restored before the margin animation runs, because
                         // the hide completion collapsed the panel and a collapsed element would
                         // not show the slide-in.
                         sidePanel.Visibility = System.Windows.Visibility.Visible;
-                        storyboard4.Begin(sideBorder);
+                        playlistClone.Begin(sideBorder);
                         var doubleAnimation = new System.Windows.Media.Animation.ThicknessAnimation(new System.Windows.Thickness(0.0), new System.TimeSpan(0, 0, 0, 0, 300));
                         sidePanel.BeginAnimation(System.Windows.FrameworkElement.MarginProperty, doubleAnimation);
                     }
@@ -527,10 +524,9 @@ namespace App.Player
             TogglePlaylist = false;
             if (controlsBar.Opacity > 0.0)
             {
-                var storyboard = (System.Windows.Media.Animation.Storyboard)this.FindResource("ShowPlaylistAnimation");
-                var storyboard2 = storyboard.Clone();
+                var clone = ((System.Windows.Media.Animation.Storyboard)this.FindResource("ShowPlaylistAnimation")).Clone();
                 sidePanel.Visibility = System.Windows.Visibility.Visible;
-                storyboard2.Begin(sideBorder);
+                clone.Begin(sideBorder);
                 var doubleAnimation = new System.Windows.Media.Animation.ThicknessAnimation(new System.Windows.Thickness(0.0), new System.TimeSpan(0, 0, 0, 0, 300));
                 sidePanel.BeginAnimation(System.Windows.FrameworkElement.MarginProperty, doubleAnimation);
             }
